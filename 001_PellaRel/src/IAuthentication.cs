@@ -1,0 +1,11 @@
+namespace PellaRel
+{
+	public interface IAuthentication
+	{
+		string Token { get; set; }
+
+		void LoginExpired();
+
+		void Logout(bool callHome);
+	}
+}

@@ -1,0 +1,9 @@
+using SQLite;
+
+namespace PellaRel
+{
+	public interface IDatabase
+	{
+		SQLiteConnection GetConnection(string filename);
+	}
+}

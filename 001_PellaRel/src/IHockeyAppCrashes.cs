@@ -1,0 +1,7 @@
+namespace PellaRel
+{
+	public interface IHockeyAppCrashes
+	{
+		void OptOut(bool optout = true);
+	}
+}

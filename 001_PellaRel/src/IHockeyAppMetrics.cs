@@ -1,0 +1,7 @@
+namespace PellaRel
+{
+	public interface IHockeyAppMetrics
+	{
+		void OptOut(bool optout = true);
+	}
+}

@@ -1,0 +1,7 @@
+namespace PellaRel
+{
+	public interface IModel
+	{
+		string Id { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace PellaRel
+{
+	public interface IPremiumManager
+	{
+		Task SyncAsync();
+	}
+}

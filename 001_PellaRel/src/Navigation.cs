@@ -1,0 +1,4 @@
+namespace PellaRel
+{
+	public delegate void NavigationItemSelectedEventHandler(object sender, NavigationItemSelectedEventArgs e);
+}

@@ -1,0 +1,12 @@
+namespace PellaRel
+{
+	public enum RoadType
+	{
+		Highway,
+		Motorway,
+		Primary,
+		Secondary,
+		Tertiary,
+		Unknown
+	}
+}

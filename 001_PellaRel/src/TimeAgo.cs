@@ -1,0 +1,11 @@
+namespace PellaRel
+{
+	public enum TimeAgo
+	{
+		Now,
+		Seconds,
+		Minutes,
+		Hours,
+		Days
+	}
+}

@@ -1,0 +1,49 @@
+namespace PellaRel.Droid
+{
+    using Android.App;
+    using Android.Content;
+    using Firebase.Messaging;
+    using Android.OS;
+    using Android.Support.V4.App;
+    using Android.Media;
+
+    [Service]
+    [IntentFilter(new[] { "com.google.firebase.MESSAGING_EVENT" })]
+    public class MyFirebaseMessagingService : FirebaseMessagingService
+    {
+        public override void OnMessageReceived(RemoteMessage message)
+        {
+            var dat = message.Data;
+            var not = message.GetNotification();
+
+            var title = not.Title;
+            var body = not.Body;
+
+            var intent = new Intent(this, typeof(MainActivity));
+
+            intent.AddFlags(ActivityFlags.ClearTop);
+
+            foreach (string key in dat.Keys)
+            {
+                intent.PutExtra(key, dat[key]);
+            }
+
+            var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot);
+
+            var notificationBuilder = new NotificationCompat.Builder(this)
+                .SetSmallIcon(Resource.Drawable.notify)
+                .SetContentTitle(title)
+                .SetContentText(body)
+                .SetContentIntent(pendingIntent)
+                .SetAutoCancel(true);
+
+            if ((int)Build.VERSION.SdkInt >= 21)
+            {
+                notificationBuilder.SetSmallIcon(Resource.Drawable.notify_silhouette);
+            }
+
+            var notificationManager = NotificationManager.FromContext(this);
+            notificationManager.Notify(MySettings.GetUniqueNotificationId(), notificationBuilder.Build());
+        }
+    }
+}

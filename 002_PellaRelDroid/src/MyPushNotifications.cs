@@ -1,0 +1,42 @@
+namespace PellaRel.Droid
+{
+    using Android.App;
+    using Android.Content;
+    using Android.OS;
+
+    public class MyPushNotifications : PellaRel.MyPushNotifications
+    {
+        static Activity MainActivity;
+        static Context MainContext;
+
+        public override bool IsRegistered
+        {
+            get
+            {
+               var isEnabled = true;
+                if ((int)Build.VERSION.SdkInt >= 24)
+                {
+                    isEnabled = NotificationManager.FromContext(MainContext).AreNotificationsEnabled();
+                }
+                return MySettings.Current.DeviceToken != null && isEnabled;
+            }
+        }
+
+        public static void Init(Activity activity)
+        {
+            MainActivity = activity;
+            MainContext = activity.ApplicationContext;
+        }
+
+        public override void Register()
+        {
+            MySettings.Current.PushAttempted = true;
+        }
+
+        public override void Unregister()
+        {
+            MySettings.Current.PushEnabled = false;
+            MySettings.Current.DeviceToken = null;
+        }
+    }
+}
