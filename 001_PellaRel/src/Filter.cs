@@ -74,16 +74,16 @@ namespace PellaRel
         [JsonIgnore]
         public bool AllCategories => SelectedCategories == "All";
 
-        [Indexed("FilterId", 1, true), JsonProperty("states")]
+        [Indexed(Name = "FilterId", Order = 1, Unique = true), JsonProperty("states")]
         public string SelectedStates { get; set; }
 
-        [Indexed("FilterId", 2, true), JsonProperty("highways")]
+        [Indexed(Name = "FilterId", Order = 2, Unique = true), JsonProperty("highways")]
         public string SelectedHighways { get; set; }
 
-        [Indexed("FilterId", 3, true), JsonProperty("roads")]
+        [Indexed(Name = "FilterId", Order = 3, Unique = true), JsonProperty("roads")]
         public string SelectedRoads { get; set; }
 
-        [Indexed("FilterId", 4, true), JsonProperty("categories")]
+        [Indexed(Name = "FilterId", Order = 4, Unique = true), JsonProperty("categories")]
         public string SelectedCategories { get; set; }
 
         [JsonIgnore, Ignore]

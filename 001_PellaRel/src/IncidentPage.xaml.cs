@@ -73,7 +73,7 @@ namespace PellaRel
 			MapIncident.Pins.Add(new Pin
 			{
 				Type = PinType.Place,
-				Label = string.Format(Resources.AwayLabel, MyHelper.CurrentPosition.MetersAway(incident.Position)),
+				Label = string.Format(Resx.Resources.AwayLabel, MyHelper.CurrentPosition.MetersAway(incident.Position)),
 				Position = pos
 			});
 

@@ -86,10 +86,10 @@ namespace PellaRel
                             MessagingService.Current.SendMessage(
                                 "question",
                                 new MessagingServiceQuestion {
-                                    Title = Resources.PushPermissionAlertTitle,
-                                    Question = Resources.PushPermissionAlertDescription,
-                                    Positive = Resources.PermissionSettingsLabel,
-                                    Negative = Resources.PermissionMaybeLaterLabel,
+                                    Title = Resx.Resources.PushPermissionAlertTitle,
+                                    Question = Resx.Resources.PushPermissionAlertDescription,
+                                    Positive = Resx.Resources.PermissionSettingsLabel,
+                                    Negative = Resx.Resources.PermissionMaybeLaterLabel,
                                     OnCompleted = (result) => {
                                         if (result) {
                                             MessagingService.Current.Subscribe("permission_push", (IMessagingService arg1, bool arg2) => {
@@ -135,10 +135,10 @@ namespace PellaRel
                             MessagingService.Current.SendMessage(
                                 "question",
                                 new MessagingServiceQuestion {
-                                    Title = Resources.LocationPermissionAlertTitle,
-                                    Question = Resources.LocationPermissionAlertDescription,
-                                    Positive = Resources.PermissionSettingsLabel,
-                                    Negative = Resources.PermissionMaybeLaterLabel,
+                                    Title = Resx.Resources.LocationPermissionAlertTitle,
+                                    Question = Resx.Resources.LocationPermissionAlertDescription,
+                                    Positive = Resx.Resources.PermissionSettingsLabel,
+                                    Negative = Resx.Resources.PermissionMaybeLaterLabel,
                                     OnCompleted = (result) => {
                                         if (result) {
                                             // Moves on only after the "permission_location"
@@ -190,7 +190,7 @@ namespace PellaRel
         void CarouselViewWalkthrough_PositionSelected(object sender, PositionSelectedEventArgs e)
         {
             vm.IsSkippable = false;
-            ButtonNext.Text = Resources.NextLabel;
+            ButtonNext.Text = Resx.Resources.NextLabel;
 
             switch (e.NewValue) {
                 case 2:
@@ -201,17 +201,17 @@ namespace PellaRel
                     // Without permission, the slide can be skipped and Next asks for permission.
                     if (!vm.PermissionPushGranted) {
                         vm.IsSkippable = true;
-                        ButtonNext.Text = Resources.GrantPermissionLabel;
+                        ButtonNext.Text = Resx.Resources.GrantPermissionLabel;
                     }
                     break;
                 case 3:
                     if (!vm.PermissionLocationGranted) {
                         vm.IsSkippable = true;
-                        ButtonNext.Text = Resources.GrantPermissionLabel;
+                        ButtonNext.Text = Resx.Resources.GrantPermissionLabel;
                     }
                     break;
                 case 4:
-                    ButtonNext.Text = Resources.LetsGoLabel;
+                    ButtonNext.Text = Resx.Resources.LetsGoLabel;
                     break;
             }
         }

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace PellaRel
+{
+	public class NoBorderDateEntry : NoBorderEntry
+	{
+	}
+}

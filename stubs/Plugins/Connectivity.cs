@@ -1,0 +1,38 @@
+/*
+ * Stand-in for Plugin.Connectivity: reports the machine's real network state.
+ */
+using System;
+using System.Net.NetworkInformation;
+using Plugin.Connectivity.Abstractions;
+
+namespace Plugin.Connectivity.Abstractions
+{
+	public class ConnectivityChangedEventArgs : EventArgs
+	{
+		public bool IsConnected { get; set; }
+	}
+
+	public delegate void ConnectivityChangedEventHandler(object sender, ConnectivityChangedEventArgs e);
+}
+
+namespace Plugin.Connectivity
+{
+	public class Connectivity
+	{
+		public bool IsConnected => NetworkInterface.GetIsNetworkAvailable();
+
+		public event ConnectivityChangedEventHandler ConnectivityChanged;
+
+		internal Connectivity()
+		{
+			NetworkChange.NetworkAvailabilityChanged += (sender, e) =>
+				ConnectivityChanged?.Invoke(this, new ConnectivityChangedEventArgs { IsConnected = e.IsAvailable });
+		}
+	}
+
+	public static class CrossConnectivity
+	{
+		static Connectivity current;
+		public static Connectivity Current => current ?? (current = new Connectivity());
+	}
+}
