@@ -65,11 +65,11 @@ namespace PellaRel
 			// database
 			Database.Init("pellarel.db");
 
-			// api
-			Api.Init("https://api.pellarel.example/", "v1");
-
-			// prepare shared viewmodel
+			// prepare shared viewmodel; it registers the IAuthentication that ApiClient resolves
 			MyViewModel.Init();
+
+			// api; the setting PELLAREL_API_URL points it at another server
+			Api.Init(Environment.GetEnvironmentVariable("PELLAREL_API_URL") ?? "https://api.pellarel.example/", "v1");
 
 			// Only Android and iOS get a root page; elsewhere MainPage stays unset, and the
 			// navigation handlers then find no Navigation and return early.

@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(PellaRel.AdMobView), typeof(PellaRel.Droid.AdMobRenderer))]
 namespace PellaRel.Droid
 {
     using Android.Content;

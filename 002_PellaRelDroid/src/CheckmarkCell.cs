@@ -3,6 +3,7 @@ namespace PellaRel.Droid
     using Android.Content;
     using Android.Views;
     using Android.Widget;
+    using CheckBox = Android.Widget.CheckBox;
     using Xamarin.Forms;
     using Xamarin.Forms.Platform.Android;
 

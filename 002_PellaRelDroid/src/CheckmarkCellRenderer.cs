@@ -1,8 +1,10 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(PellaRel.CheckmarkCellView), typeof(PellaRel.Droid.CheckmarkCellRenderer))]
 namespace PellaRel.Droid
 {
     using Android.Content;
     using Android.Views;
     using Android.Widget;
+    using CheckBox = Android.Widget.CheckBox;
     using Xamarin.Forms;
     using Xamarin.Forms.Platform.Android;
     using System.ComponentModel;

@@ -21,7 +21,7 @@ namespace PellaRel.Droid
     using PellaRel.Resx;
     using Android.Gms.Ads;
 
-    [Activity(Label = "PellaRel", Icon = "@drawable/icon",
+    [Activity(Label = "PellaRel", Icon = "@drawable/icon", MainLauncher = true,
          Theme = "@style/MyTheme",
          ConfigurationChanges = ConfigChanges.KeyboardHidden | ConfigChanges.Orientation,
          ScreenOrientation = ScreenOrientation.Portrait, LaunchMode = LaunchMode.SingleTop)]

@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(PellaRel.MenuView), typeof(PellaRel.Droid.MenuRenderer))]
 namespace PellaRel.Droid
 {
     using Android.Content;

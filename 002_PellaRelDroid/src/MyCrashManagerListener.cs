@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.Dependency(typeof(PellaRel.Droid.MyCrashManagerListener))]
 namespace PellaRel.Droid
 {
     using Android.App;
@@ -12,7 +13,7 @@ namespace PellaRel.Droid
     using HockeyApp.Android.Metrics;
     using HockeyApp.Android;
 
-    public class MyCrashManagerListener : CrashManagerListener
+    public class MyCrashManagerListener : CrashManagerListener, IHockeyAppCrashes
     {
         private static bool Disabled;
 
@@ -24,6 +25,11 @@ namespace PellaRel.Droid
         public static void OptOut(bool optout = false)
         {
             Disabled = optout;
+        }
+
+        void IHockeyAppCrashes.OptOut(bool optout)
+        {
+            OptOut(optout);
         }
     }
 }

@@ -3,6 +3,8 @@ using SQLite;
 using System;
 using System.IO;
 
+[assembly: Xamarin.Forms.Dependency(typeof(PellaRel.Droid.MyDatabase))]
+
 namespace PellaRel.Droid
 {
     public class MyDatabase:IDatabase

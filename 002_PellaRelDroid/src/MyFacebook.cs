@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.Dependency(typeof(PellaRel.Droid.MyFacebook))]
 namespace PellaRel.Droid
 {
     using PellaRel;

@@ -1,6 +1,8 @@
 using Android.OS;
 using Firebase.Analytics;
 
+[assembly: Xamarin.Forms.Dependency(typeof(PellaRel.Droid.MyFirebaseAnalytics))]
+
 namespace PellaRel.Droid
 {
     public class MyFirebaseAnalytics : IFirebaseAnalytics

@@ -3,6 +3,8 @@ using System.Globalization;
 using System.Threading;
 using PellaRel;
 
+[assembly: Xamarin.Forms.Dependency(typeof(PellaRel.Droid.MyLocalize))]
+
 namespace PellaRel.Droid
 {
     public class MyLocalize : ILocalize

@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.Dependency(typeof(PellaRel.Droid.MyPushNotifications))]
 namespace PellaRel.Droid
 {
     using Android.App;

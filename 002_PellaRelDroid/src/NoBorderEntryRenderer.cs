@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(PellaRel.NoBorderEntry), typeof(PellaRel.Droid.NoBorderEntryRenderer))]
 namespace PellaRel.Droid
 {
     using Android.Content;

@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(PellaRel.NoBorderPicker), typeof(PellaRel.Droid.NoBorderPickerRenderer))]
 namespace PellaRel.Droid
 {
     using Android.Content;

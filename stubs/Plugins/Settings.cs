@@ -41,7 +41,7 @@ namespace Plugin.Settings
 		Dictionary<string, string> values;
 		string loadedFrom;
 
-		static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "pellarel.settings.json");
+		static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create), "pellarel.settings.json");
 
 		Dictionary<string, string> Values
 		{
