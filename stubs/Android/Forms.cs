@@ -63,7 +63,7 @@ namespace Xamarin.Forms.Platform.Android
 	/// </summary>
 	public class MainLoop : SynchronizationContext
 	{
-		public static MainLoop Current { get; private set; }
+		public static new MainLoop Current { get; private set; }
 
 		readonly System.Collections.Concurrent.BlockingCollection<(SendOrPostCallback, object)> queue =
 			new System.Collections.Concurrent.BlockingCollection<(SendOrPostCallback, object)>();

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -15,12 +16,27 @@ namespace PellaRel.Tests
 	public class PhoneFixture : IDisposable
 	{
 		public Phone Phone { get; }
+		public Process Server { get; }
+		public string ServerUrl { get; }
 
 		public PhoneFixture()
 		{
 			var home = Path.Combine(Path.GetTempPath(), "pellarel-tests-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(home);
 			Environment.SetEnvironmentVariable("HOME", home);
+
+			// The web API stand-in, as the README starts it, from this build's output.
+			var port = 20000 + Environment.ProcessId % 20000;
+			ServerUrl = $"http://127.0.0.1:{port}/";
+			var bin = new DirectoryInfo(AppContext.BaseDirectory);
+			var root = bin;
+			while (!File.Exists(Path.Combine(root.FullName, "PellaRel.slnx")))
+				root = root.Parent;
+			var server = Path.Combine(root.FullName, "stubs", "Server", "bin", bin.Parent.Name, bin.Name, "PellaRel.Server.dll");
+			Server = Process.Start(new ProcessStartInfo("dotnet", $"\"{server}\" {port} --token-lifetime 600") { RedirectStandardOutput = true });
+			Assert.Contains("web API stand-in", Server.StandardOutput.ReadLine());
+			Environment.SetEnvironmentVariable("PELLAREL_API_URL", ServerUrl);
+
 			Phone = Phone.Start();
 		}
 
@@ -43,7 +59,11 @@ namespace PellaRel.Tests
 				return Screen.Lines.Any(l => l.Contains(text));
 		}
 
-		public void Dispose() => Phone.Stop();
+		public void Dispose()
+		{
+			Phone.Stop();
+			Server.Kill();
+		}
 	}
 
 	[CollectionDefinition("Phone")]

@@ -1,5 +1,4 @@
 using PellaRel.Droid;
-using Android.Support.Design.Widget;
 using Android.Widget;
 using Xamarin.Forms;
 using Xunit;
@@ -23,11 +22,12 @@ namespace PellaRel.Tests
 
 			Assert.True(fixture.HasLine("[screen] RootPageAndroid"));
 			Assert.True(fixture.HasLine("[screen] IncidentsPage"));
+			Assert.True(fixture.HasLine("[text] userName: Sign in"));
 			var root = Assert.IsType<RootPageAndroid>(Application.Current.MainPage);
 			var menu = (MenuRenderer)fixture.Phone.Activity.RendererOf(((MenuPage)root.Master).Content);
-			var userName = menu.Control.GetHeaderView(0).FindViewById<TextView>(Resource.Id.userName);
-			Assert.Equal("Sign in", userName.Text);
+			Assert.NotNull(menu.Control.GetHeaderView(0).FindViewById<TextView>(Resource.Id.userName));
 			Assert.Equal(1, MySettings.LastSeenWalkthrough);
+			Assert.Empty(fixture.Phone.Loop.Errors);
 		}
 	}
 }
