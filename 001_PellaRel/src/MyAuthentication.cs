@@ -39,8 +39,8 @@ namespace PellaRel
 			if (callHome) {
 				var push = DependencyService.Get<IPushNotifications>();
 				if (push.IsRegistered) {
-					push.Unregister();
 					await push.UnregisterDevice();
+					push.Unregister();
 				}
 			}
 

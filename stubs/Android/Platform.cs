@@ -174,6 +174,7 @@ namespace Xamarin.Forms.Platform.Android
 		bool started, paused;
 		readonly List<Page> shown = new List<Page>();
 		readonly Dictionary<object, object> renderers = new Dictionary<object, object>();
+		readonly HashSet<object> hooked = new HashSet<object>();
 
 		/// <summary>
 		/// The dialogs open now, the newest last.
@@ -260,6 +261,10 @@ namespace Xamarin.Forms.Platform.Android
 			Show(root);
 		}
 
+		// Forms holds back a page's dialogs until the platform has taken the page on.
+		static readonly System.Reflection.PropertyInfo IsPlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled",
+			System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+
 		internal void Show(Page page)
 		{
 			if (!shown.Contains(page))
@@ -267,6 +272,7 @@ namespace Xamarin.Forms.Platform.Android
 				shown.Add(page);
 				Hook(page);
 			}
+			IsPlatformEnabled.SetValue(page, true);
 			page.SendAppearing();
 			Screen.Print($"[screen] {page.GetType().Name}{(string.IsNullOrEmpty(page.Title) ? "" : " \"" + page.Title + "\"")}");
 			if (page is FlyoutPage flyout)
@@ -302,9 +308,8 @@ namespace Xamarin.Forms.Platform.Android
 		// Pushes, pops and detail changes show and hide pages as Android's renderers do.
 		void Hook(Page page)
 		{
-			if (renderers.ContainsKey(page))
+			if (!hooked.Add(page))
 				return;
-			renderers[page] = page;
 			if (page is NavigationPage navigation)
 			{
 				var controller = (INavigationPageController)navigation;
@@ -360,8 +365,10 @@ namespace Xamarin.Forms.Platform.Android
 
 		void Render(Element element)
 		{
-			if (!renderers.ContainsKey(element))
+			if (hooked.Add(element))
 			{
+				if (element is VisualElement focusable && !(element is Page))
+					focusable.FocusChangeRequested += (sender, e) => Focus(focusable, e);
 				var type = Registrar.Registered.GetHandlerType(element.GetType());
 				if (type != null && type.Assembly != typeof(FormsAppCompatActivity).Assembly)
 				{
@@ -382,6 +389,25 @@ namespace Xamarin.Forms.Platform.Android
 			}
 			if (!(element is Page))
 				CreateRenderers(element);
+		}
+
+		VisualElement focused;
+
+		// One view has the focus at a time, as the user's tap or the app's Focus() gives it.
+		void Focus(VisualElement element, VisualElement.FocusRequestArgs e)
+		{
+			if (e.Focus)
+			{
+				if (focused != null && focused != element)
+					focused.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+				focused = element;
+			}
+			else if (focused == element)
+			{
+				focused = null;
+			}
+			element.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, e.Focus);
+			e.Result = true;
 		}
 
 		/// <summary>

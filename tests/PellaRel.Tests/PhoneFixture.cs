@@ -13,10 +13,10 @@ namespace PellaRel.Tests
 	/// One fresh install of the app, started on the phone stand-in as the README starts it; the
 	/// tests of the collection share it, one after another.
 	/// </summary>
-	public class PhoneFixture : IDisposable
+	public partial class PhoneFixture : IDisposable
 	{
 		public Phone Phone { get; }
-		public Process Server { get; }
+		public Process ServerProcess { get; }
 		public string ServerUrl { get; }
 
 		public PhoneFixture()
@@ -33,8 +33,8 @@ namespace PellaRel.Tests
 			while (!File.Exists(Path.Combine(root.FullName, "PellaRel.slnx")))
 				root = root.Parent;
 			var server = Path.Combine(root.FullName, "stubs", "Server", "bin", bin.Parent.Name, bin.Name, "PellaRel.Server.dll");
-			Server = Process.Start(new ProcessStartInfo("dotnet", $"\"{server}\" {port} --token-lifetime 600") { RedirectStandardOutput = true });
-			Assert.Contains("web API stand-in", Server.StandardOutput.ReadLine());
+			ServerProcess = Process.Start(new ProcessStartInfo("dotnet", $"\"{server}\" {port} --token-lifetime 4") { RedirectStandardOutput = true });
+			Assert.Contains("web API stand-in", ServerProcess.StandardOutput.ReadLine());
 			Environment.SetEnvironmentVariable("PELLAREL_API_URL", ServerUrl);
 
 			Phone = Phone.Start();
@@ -62,7 +62,7 @@ namespace PellaRel.Tests
 		public void Dispose()
 		{
 			Phone.Stop();
-			Server.Kill();
+			ServerProcess.Kill();
 		}
 	}
 
