@@ -172,7 +172,7 @@ namespace Xamarin.Forms.Platform.Android
 				return await client.GetStreamAsync(uri, cancellationToken);
 		}
 
-		public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+		public IIsolatedStorageFile GetUserStoreForApplication() => new AppStorage();
 
 		public void OpenUriAction(Uri uri) => Screen.Print($"[browser] {uri}");
 
@@ -213,6 +213,23 @@ namespace Xamarin.Forms.Platform.Android
 		}
 
 		protected override void DisableTimer() => enabled = false;
+	}
+
+	/// <summary>
+	/// The app's own storage (Forms caches downloaded images there), in its personal folder.
+	/// </summary>
+	class AppStorage : IIsolatedStorageFile
+	{
+		static string Full(string path) =>
+			Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create), ".storage", path);
+
+		public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+		public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+		public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+		public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+		public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+		public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+			Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
 	}
 
 	class SystemResourcesProvider : ISystemResourcesProvider

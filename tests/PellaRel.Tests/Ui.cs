@@ -120,6 +120,8 @@ namespace PellaRel.Tests
 			}
 			OnMain(() =>
 			{
+				// The user has seen the profile page once already.
+				MySettings.LastSeenProfile = 1;
 				if (MySettings.Current.IsLoggedIn)
 					DependencyService.Get<IAuthentication>().Logout(false);
 			});
@@ -150,6 +152,16 @@ namespace PellaRel.Tests
 			Tap(Find<Button>(login, b => b.Text == "Sign in"));
 			WaitFor(() => MySettings.Current.IsLoggedIn && !(Top() is LoginPage), "the sign-in");
 			return email;
+		}
+
+		/// <summary>
+		/// Opens a page of the side menu by its index, as MenuPage numbers them.
+		/// </summary>
+		public T OpenDetail<T>(int index) where T : Page
+		{
+			OnMain(() => ((MenuPage)((FlyoutPage)Application.Current.MainPage).Flyout).FindByName<MenuView>("MenuView")
+				.OnNavigationItemSelected(new NavigationItemSelectedEventArgs { Index = index }));
+			return WaitForPage<T>();
 		}
 
 		static int accounts;
