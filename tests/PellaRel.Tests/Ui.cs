@@ -159,9 +159,13 @@ namespace PellaRel.Tests
 		/// </summary>
 		public T OpenDetail<T>(int index) where T : Page
 		{
-			OnMain(() => ((MenuPage)((FlyoutPage)Application.Current.MainPage).Flyout).FindByName<MenuView>("MenuView")
-				.OnNavigationItemSelected(new NavigationItemSelectedEventArgs { Index = index }));
-			return WaitForPage<T>();
+			var before = OnMain(() =>
+			{
+				var root = (FlyoutPage)Application.Current.MainPage;
+				((MenuPage)root.Flyout).FindByName<MenuView>("MenuView").OnNavigationItemSelected(new NavigationItemSelectedEventArgs { Index = index });
+				return root.Detail;
+			});
+			return WaitFor(() => ((FlyoutPage)Application.Current.MainPage).Detail != before ? Top() as T : null, typeof(T).Name);
 		}
 
 		static int accounts;
@@ -173,6 +177,19 @@ namespace PellaRel.Tests
 			var email = $"user{Interlocked.Increment(ref accounts)}-{Guid.NewGuid():N}@pellarel.example";
 			Server("POST", "/auth/signup", null, new Dictionary<string, string> { ["email"] = email, ["password"] = "secret1", ["password_confirmation"] = "secret1" });
 			return email;
+		}
+
+		/// <summary>
+		/// Posts JSON to the web API stand-in with the app's token.
+		/// </summary>
+		public void ServerJson(string path, string json)
+		{
+			var request = new HttpRequestMessage(HttpMethod.Post, ServerUrl.TrimEnd('/') + path)
+			{
+				Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json")
+			};
+			request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", MySettings.Current.AuthenticationToken);
+			Assert.True(http.SendAsync(request).Result.IsSuccessStatusCode);
 		}
 
 		/// <summary>
