@@ -146,11 +146,16 @@ namespace PellaRel.Tests
 		public string SignIn(string email = null)
 		{
 			email = email ?? NewAccount();
+			var start = DateTime.UtcNow;
 			var login = OpenLogin();
 			Type(Find<Entry>(login, e => e.IsPassword == false), email);
 			Type(Find<Entry>(login, e => e.IsPassword), "secret1");
 			Tap(Find<Button>(login, b => b.Text == "Sign in"));
 			WaitFor(() => MySettings.Current.IsLoggedIn && !(Top() is LoginPage), "the sign-in");
+			// The initial sync stamps LastSync, then registers the device for push when it can.
+			WaitFor(() => MySettings.Current.LastSync >= start, "the initial sync");
+			if (OnMain(() => DependencyService.Get<IPushNotifications>().IsRegistered))
+				WaitFor(() => Server("GET", "/push/installation")["data"].Any(), "the push registration");
 			return email;
 		}
 
@@ -182,26 +187,34 @@ namespace PellaRel.Tests
 		/// <summary>
 		/// Posts JSON to the web API stand-in with the app's token.
 		/// </summary>
-		public void ServerJson(string path, string json)
-		{
-			var request = new HttpRequestMessage(HttpMethod.Post, ServerUrl.TrimEnd('/') + path)
-			{
-				Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json")
-			};
-			request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", MySettings.Current.AuthenticationToken);
-			Assert.True(http.SendAsync(request).Result.IsSuccessStatusCode);
-		}
+		public void ServerJson(string path, string json) =>
+			Server("POST", path, null, new StringContent(json, System.Text.Encoding.UTF8, "application/json"));
+
+		public JToken Server(string method, string path, string token = null, Dictionary<string, string> form = null) =>
+			Server(method, path, token, form == null ? null : new FormUrlEncodedContent(form));
 
 		/// <summary>
 		/// Asks the web API stand-in directly, with the app's token unless another is given.
 		/// </summary>
-		public JToken Server(string method, string path, string token = null, Dictionary<string, string> form = null)
+		JToken Server(string method, string path, string token, HttpContent content)
 		{
-			var request = new HttpRequestMessage(new HttpMethod(method), ServerUrl.TrimEnd('/') + path);
-			request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token ?? MySettings.Current.AuthenticationToken);
-			if (form != null)
-				request.Content = new FormUrlEncodedContent(form);
-			var response = http.SendAsync(request).Result;
+			HttpResponseMessage Send(string bearer)
+			{
+				var request = new HttpRequestMessage(new HttpMethod(method), ServerUrl.TrimEnd('/') + path) { Content = content };
+				request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", bearer);
+				return http.SendAsync(request).Result;
+			}
+			token = token ?? MySettings.Current.AuthenticationToken;
+			var response = Send(token);
+			// The app's tokens expire within seconds here; the test trades an expired one in.
+			if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized && token != null)
+			{
+				var refresh = new HttpRequestMessage(HttpMethod.Get, ServerUrl + "auth/refresh");
+				refresh.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
+				var refreshed = http.SendAsync(refresh).Result;
+				if (refreshed.IsSuccessStatusCode)
+					response = Send(refreshed.Headers.GetValues("Authorization").First().Substring(7));
+			}
 			var body = response.Content.ReadAsStringAsync().Result;
 			Assert.True(response.IsSuccessStatusCode, $"{method} {path}: {(int)response.StatusCode} {body}");
 			return body.Length > 0 ? JToken.Parse(body) : null;
