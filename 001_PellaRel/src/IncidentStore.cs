@@ -25,7 +25,7 @@ namespace PellaRel
 
 		DateTime requestedAt;
 		int totalItems = 0;
-		int loadedItems = -1;
+		int loadedItems = 0;
 		int nextPage = 1;
 		bool initialized;
 
@@ -88,7 +88,7 @@ namespace PellaRel
 			if (forceRefresh)
 			{
 				totalItems = 0;
-				loadedItems = -1;
+				loadedItems = 0;
 				nextPage = 1;
 				items = new List<Incident>();
 				await PullLatestAsync();

@@ -313,27 +313,33 @@ namespace Xamarin.Forms.Platform.Android
 			if (page is NavigationPage navigation)
 			{
 				var controller = (INavigationPageController)navigation;
+				// The old page disappears and the new one appears before the navigation's task ends.
 				controller.PushRequested += (sender, e) =>
 				{
-					var old = navigation.CurrentPage;
-					e.Task = Task.FromResult(true);
+					var pages = controller.Pages.ToList();
+					var old = pages.Contains(e.Page) ? pages.TakeWhile(p => p != e.Page).LastOrDefault() : navigation.CurrentPage;
+					var done = new TaskCompletionSource<bool>();
+					e.Task = done.Task;
 					Device.BeginInvokeOnMainThread(() =>
 					{
-						if (shown.Contains(old))
+						if (old != null && shown.Contains(old))
 							Hide(old);
 						if (shown.Contains(navigation))
 							Show(e.Page);
+						done.SetResult(true);
 					});
 				};
 				controller.PopRequested += (sender, e) =>
 				{
-					e.Task = Task.FromResult(true);
+					var done = new TaskCompletionSource<bool>();
+					e.Task = done.Task;
 					Device.BeginInvokeOnMainThread(() =>
 					{
 						if (shown.Contains(e.Page))
 							Hide(e.Page);
 						if (shown.Contains(navigation))
 							Show(navigation.CurrentPage);
+						done.SetResult(true);
 					});
 				};
 			}
@@ -369,6 +375,9 @@ namespace Xamarin.Forms.Platform.Android
 			{
 				if (element is VisualElement focusable && !(element is Page))
 					focusable.FocusChangeRequested += (sender, e) => Focus(focusable, e);
+				if (element is ListView list)
+					((System.Collections.Specialized.INotifyCollectionChanged)((ITemplatedItemsView<Cell>)list).TemplatedItems).CollectionChanged +=
+						(sender, e) => Device.BeginInvokeOnMainThread(() => ShowRows(list, e.Action != System.Collections.Specialized.NotifyCollectionChangedAction.Add));
 				var type = Registrar.Registered.GetHandlerType(element.GetType());
 				if (type != null && type.Assembly != typeof(FormsAppCompatActivity).Assembly)
 				{
@@ -389,6 +398,44 @@ namespace Xamarin.Forms.Platform.Android
 			}
 			if (!(element is Page))
 				CreateRenderers(element);
+			if (element is ViewCell viewCell && viewCell.View != null)
+				Render(viewCell.View);
+		}
+
+		/// <summary>
+		/// How many rows a list shows on the screen at once.
+		/// </summary>
+		public const int VisibleRows = 8;
+
+		readonly Dictionary<ListView, int> rowsShown = new Dictionary<ListView, int>();
+
+		// A list shows the rows that fit on the screen; when its items are replaced, it shows them
+		// from the top again.
+		void ShowRows(ListView list, bool fromTop)
+		{
+			if (fromTop || !rowsShown.ContainsKey(list))
+				rowsShown[list] = 0;
+			var count = ((ITemplatedItemsView<Cell>)list).TemplatedItems.Count;
+			ScrollTo(list, Math.Min(count, Math.Max(rowsShown[list], VisibleRows)) - 1);
+			Screen.Print($"[list] {list.GetType().Name}: {count} rows");
+		}
+
+		/// <summary>
+		/// Scrolls a list until the row at this index is on the screen, as the user's swipe does;
+		/// each row that comes into view appears. Gives the row's cell.
+		/// </summary>
+		public Cell ScrollTo(ListView list, int index)
+		{
+			var rows = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+			rowsShown.TryGetValue(list, out var shownRows);
+			for (var i = shownRows; i <= index && i < rows.Count; i++)
+			{
+				var cell = rows[i];
+				Render(cell);
+				list.SendCellAppearing(cell);
+				rowsShown[list] = i + 1;
+			}
+			return index >= 0 && index < rows.Count ? rows[index] : null;
 		}
 
 		VisualElement focused;

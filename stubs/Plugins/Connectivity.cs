@@ -1,5 +1,6 @@
 /*
- * Stand-in for Plugin.Connectivity: reports the machine's real network state.
+ * Stand-in for Plugin.Connectivity: reports the machine's real network state, which the device's
+ * airplane mode cuts.
  */
 using System;
 using System.Net.NetworkInformation;
@@ -19,7 +20,22 @@ namespace Plugin.Connectivity
 {
 	public class Connectivity
 	{
-		public bool IsConnected => NetworkInterface.GetIsNetworkAvailable();
+		bool airplaneMode;
+
+		public bool IsConnected => !airplaneMode && NetworkInterface.GetIsNetworkAvailable();
+
+		/// <summary>
+		/// The device's airplane mode, as the user switches it: it cuts the connection.
+		/// </summary>
+		public bool AirplaneMode
+		{
+			get { return airplaneMode; }
+			set
+			{
+				airplaneMode = value;
+				ConnectivityChanged?.Invoke(this, new ConnectivityChangedEventArgs { IsConnected = IsConnected });
+			}
+		}
 
 		public event ConnectivityChangedEventHandler ConnectivityChanged;
 

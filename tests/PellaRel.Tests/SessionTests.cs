@@ -95,6 +95,7 @@ namespace PellaRel.Tests
 			phone.WaitFor(() => MySettings.Current.UserProfile.Realname == "Pulled", "the pulled profile");
 			phone.WaitFor(() => MySettings.Current.ServeAds, "the pulled premium state");
 			phone.WaitFor(() => MySettings.Current.LastSync > old, "the stamped sync");
+			Thread.Sleep(1500);
 
 			// Within five minutes of the last one, the stores are not synced and LastSync stays.
 			var recent = DateTime.UtcNow.AddMinutes(-1);

@@ -120,8 +120,11 @@ namespace PellaRel.Tests
 			}
 			OnMain(() =>
 			{
-				// The user has seen the profile page once already.
+				// The user has seen the profile page once already and filters nothing.
 				MySettings.LastSeenProfile = 1;
+				MySettings.Current.CurrentFilter = null;
+				MySettings.Current.AppStartFilter = null;
+				Plugin.Connectivity.CrossConnectivity.Current.AirplaneMode = false;
 				if (MySettings.Current.IsLoggedIn)
 					DependencyService.Get<IAuthentication>().Logout(false);
 			});
@@ -172,6 +175,16 @@ namespace PellaRel.Tests
 			});
 			return WaitFor(() => ((FlyoutPage)Application.Current.MainPage).Detail != before ? Top() as T : null, typeof(T).Name);
 		}
+
+		/// <summary>
+		/// Scrolls a list until the row at the index shows; gives its cell.
+		/// </summary>
+		public Cell ScrollTo(ListView list, int index) => OnMain(() => Phone.Activity.ScrollTo(list, index));
+
+		/// <summary>
+		/// Taps a row of a list.
+		/// </summary>
+		public void TapRow(ListView list, int index) => OnMain(() => list.NotifyRowTapped(index, Phone.Activity.ScrollTo(list, index)));
 
 		static int accounts;
 
