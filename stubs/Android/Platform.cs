@@ -331,14 +331,16 @@ namespace Xamarin.Forms.Platform.Android
 				};
 				controller.PopRequested += (sender, e) =>
 				{
+					var pages = controller.Pages.ToList();
+					var below = pages.Contains(e.Page) ? pages.TakeWhile(p => p != e.Page).LastOrDefault() : navigation.CurrentPage;
 					var done = new TaskCompletionSource<bool>();
 					e.Task = done.Task;
 					Device.BeginInvokeOnMainThread(() =>
 					{
 						if (shown.Contains(e.Page))
 							Hide(e.Page);
-						if (shown.Contains(navigation))
-							Show(navigation.CurrentPage);
+						if (below != null && shown.Contains(navigation))
+							Show(below);
 						done.SetResult(true);
 					});
 				};

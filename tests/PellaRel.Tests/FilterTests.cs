@@ -1,4 +1,5 @@
-using PellaRel;
+using System.Linq;
+using Xamarin.Forms;
 using Xunit;
 
 namespace PellaRel.Tests
@@ -13,6 +14,121 @@ namespace PellaRel.Tests
 
 			Assert.Equal("All incidents", initial.DisplayName);
 			Assert.Equal("SL|Roadworks,Accident", roadworks.DisplayName);
+		}
+	}
+
+	[Collection("Phone")]
+	public class FilterPageTests
+	{
+		readonly PhoneFixture phone;
+
+		public FilterPageTests(PhoneFixture fixture)
+		{
+			phone = fixture;
+			phone.Reset();
+		}
+
+		FilterPage OpenFilter()
+		{
+			var incidents = phone.OpenDetail<IncidentsPage>(0);
+			// The filter waits while the incidents load (and, with ads, a while longer).
+			phone.WaitFor(() => !((IncidentsViewModel)incidents.BindingContext).IsBusy, "the loaded incidents");
+			phone.Tap(phone.OnMain(() => incidents.ToolbarItems.First()));
+			return phone.WaitForPage<FilterPage>();
+		}
+
+		FilterOptionsPage OpenOptions(FilterPage page, string cell)
+		{
+			phone.Tap(page.FindByName<Cell>(cell));
+			return phone.WaitForPage<FilterOptionsPage>();
+		}
+
+		CheckmarkCellView Option(FilterOptionsPage page, string name) =>
+			phone.Find<CheckmarkCellView>(page, c => c.Text == name);
+
+		void Done(FilterOptionsPage page) => phone.Tap(phone.OnMain(() => page.ToolbarItems.First()));
+
+		void Back() => phone.OnMain(() => phone.Top().Navigation.PopAsync());
+
+		[Fact]
+		public void OptionsNarrowTheHighwaysAndTheSavedFilterBecomesCurrent()
+		{
+			var page = OpenFilter();
+			var states = OpenOptions(page, "FilterStatesCellView");
+			phone.Tap(phone.Find<TextCell>(states, c => c.Text == "Deselect all"));
+			Assert.All(phone.OnMain(() => PhoneFixture.Descendants(states).OfType<CheckmarkCellView>().ToList()), c => Assert.False(c.IsChecked));
+			phone.Tap(Option(states, "Saarland"));
+			Done(states);
+			phone.WaitFor(() => page.FindByName<TextCell>("FilterStatesCellView").Detail == "SL", "the chosen state");
+
+			// Only the motorways of the checked state are offered.
+			var highways = OpenOptions(page, "FilterHighwaysCellView");
+			var offered = phone.OnMain(() => PhoneFixture.Descendants(highways).OfType<CheckmarkCellView>().Select(c => c.Text).ToList());
+			Assert.Equal(new[] { "A1", "A6", "A8", "A62", "A620", "A623" }.OrderBy(n => n), offered.OrderBy(n => n));
+			Done(highways);
+			phone.WaitForPage<FilterPage>();
+
+			Back();
+			phone.WaitFor(() => MySettings.Current.CurrentFilter == "SL|All|All|All", "the saved filter");
+			var saved = phone.OnMain(() => DependencyService.Get<IStoreManager>().FilterStore.GetItemAsync("SL|All|All|All").Result);
+			Assert.NotNull(saved);
+		}
+
+		[Fact]
+		public void MoreThanFiveOrNoOptionsAreRefused()
+		{
+			var states = OpenOptions(OpenFilter(), "FilterStatesCellView");
+			phone.Tap(phone.Find<TextCell>(states, c => c.Text == "Deselect all"));
+			Done(states);
+			phone.Answer("Invalid selection", "OK");
+
+			foreach (var name in new[] { "Bayern", "Berlin", "Bremen", "Hamburg", "Hessen", "Saarland" })
+				phone.Tap(Option(states, name));
+			Done(states);
+			phone.Answer("Invalid selection", "OK");
+			Assert.IsType<FilterOptionsPage>(phone.OnMain(phone.Top));
+
+			phone.Tap(Option(states, "Saarland"));
+			Done(states);
+			phone.WaitForPage<FilterPage>();
+		}
+
+		[Fact]
+		public void LeavingWithoutACategoryAlertsAndResetsTheFilter()
+		{
+			var page = OpenFilter();
+			var categories = OpenOptions(page, "FilterCategoriesCellView");
+			phone.Tap(phone.Find<TextCell>(categories, c => c.Text == "Deselect all"));
+			phone.OnMain(() => phone.Top().Navigation.PopAsync());
+			phone.WaitForPage<FilterPage>();
+
+			Back();
+			phone.Answer("Filter not saved", "OK");
+			Assert.Null(MySettings.Current.CurrentFilter);
+
+			// Reset checks every option again.
+			page = OpenFilter();
+			phone.Tap(phone.Find<TextCell>(page, c => c.Text == "Reset"));
+			phone.WaitFor(() => page.FindByName<TextCell>("FilterCategoriesCellView").Detail == "All", "the reset options");
+		}
+
+		[Fact]
+		public void TheHistoryListsTheInitialFilterFirstAndResetsToTheFavourites()
+		{
+			var store = DependencyService.Get<IStoreManager>().FilterStore;
+			phone.OnMain(() => store.InsertAsync(new Filter { SelectedStates = "BY", SelectedHighways = "All", SelectedRoads = "All", SelectedCategories = "All" }).Wait());
+			var page = OpenFilter();
+			var history = phone.WaitFor(() => page.FindByName<TableSection>("TableSectionFilters").OfType<FilterCell>().ToList() is var cells && cells.Count > 1 ? cells : null, "the history");
+			Assert.True(((Filter)history[0].BindingContext).IsInitial);
+			Assert.Contains(history, c => ((Filter)c.BindingContext).Name == "BY|All|All|All");
+
+			phone.Tap(phone.Find<TextCell>(page, c => c.Text == "Reset history"));
+			phone.WaitFor(() => !page.FindByName<TableSection>("TableSectionFilters").OfType<FilterCell>().Any(c => ((Filter)c.BindingContext).Name == "BY|All|All|All"), "the reset history");
+
+			// Tapping a filter of the history makes it current.
+			phone.Tap(page.FindByName<TableSection>("TableSectionFilters").OfType<FilterCell>().First());
+			phone.WaitFor(() => phone.Top() is IncidentsPage, "the incidents");
+			Assert.Equal("All|All|All|All", MySettings.Current.CurrentFilter);
 		}
 	}
 }
