@@ -66,8 +66,9 @@ namespace PellaRel
 
 		public async override Task<bool> SyncAsync()
 		{
-			await PullLatestAsync();
+			// Local changes go up first, so that the pull does not overwrite them.
 			await PushLatestAsync();
+			await PullLatestAsync();
 
 			if (Database.Connection.Table<LastSync>().Count() > gcTreshold)
 			{

@@ -122,6 +122,11 @@ namespace Xamarin.Forms.Platform.Android
 		/// </summary>
 		public void Run(Action action)
 		{
+			if (IsMainThread)
+			{
+				action();
+				return;
+			}
 			var done = new TaskCompletionSource<bool>();
 			Post(_ =>
 			{

@@ -20,6 +20,8 @@ namespace PellaRel.Tests
 		[Fact]
 		public void TheListLoadsTheNearestIncidentsAndMorePagesToTheEnd()
 		{
+			// Nothing cached yet, as on a fresh install.
+			phone.OnMain(() => Database.Connection.DeleteAll<Incident>());
 			var page = phone.OpenDetail<IncidentsPage>(0);
 			var vm = (IncidentsViewModel)page.BindingContext;
 			var list = page.FindByName<InfiniteListView>("ListViewIncidents");

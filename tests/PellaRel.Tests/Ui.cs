@@ -146,11 +146,11 @@ namespace PellaRel.Tests
 		/// <summary>
 		/// Signs in through the login page with a new account made on the server.
 		/// </summary>
-		public string SignIn(string email = null)
+		public string SignIn(string email = null, LoginPage login = null)
 		{
 			email = email ?? NewAccount();
 			var start = DateTime.UtcNow;
-			var login = OpenLogin();
+			login = login ?? OpenLogin();
 			Type(Find<Entry>(login, e => e.IsPassword == false), email);
 			Type(Find<Entry>(login, e => e.IsPassword), "secret1");
 			Tap(Find<Button>(login, b => b.Text == "Sign in"));

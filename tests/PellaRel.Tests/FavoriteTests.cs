@@ -1,0 +1,157 @@
+using System;
+using System.Linq;
+using Xamarin.Forms;
+using Xunit;
+
+namespace PellaRel.Tests
+{
+	[Collection("Phone")]
+	public class FavoriteTests
+	{
+		readonly PhoneFixture phone;
+
+		public FavoriteTests(PhoneFixture fixture)
+		{
+			phone = fixture;
+			phone.Reset();
+		}
+
+		IStore<Filter> Store => DependencyService.Get<IStoreManager>().FilterStore;
+
+		Filter Saved(string states, bool favorite = false)
+		{
+			var filter = new Filter { SelectedStates = states, SelectedHighways = "All", SelectedRoads = "All", SelectedCategories = "All", IsFavorite = favorite };
+			phone.OnMain(() => Store.InsertAsync(filter).Wait());
+			return filter;
+		}
+
+		Filter Stored(string name) => phone.OnMain(() => Store.GetItemAsync(name).Result);
+
+		IncidentsPage OpenIncidentsOn(Filter filter)
+		{
+			phone.OnMain(() => MySettings.Current.CurrentFilter = filter.Name);
+			var page = phone.OpenDetail<IncidentsPage>(0);
+			phone.WaitFor(() => !((IncidentsViewModel)page.BindingContext).IsBusy, "the loaded incidents");
+			return page;
+		}
+
+		[Fact]
+		public void ANewFilterAsksOnceToBeKeptAndClosingMarksItAsked()
+		{
+			var filter = Saved("BE");
+			var page = OpenIncidentsOn(filter);
+			var ask = page.FindByName<Grid>("GridAskForFavorite");
+			Assert.True(ask.IsVisible);
+
+			phone.Tap(phone.OnMain(() => ask.Children.OfType<Image>().First()));
+			phone.WaitFor(() => !ask.IsVisible && Stored(filter.Name).AskedForFavorite, "the asked filter");
+			Assert.False(Stored(filter.Name).IsFavorite);
+
+			page = OpenIncidentsOn(filter);
+			Assert.False(page.FindByName<Grid>("GridAskForFavorite").IsVisible);
+		}
+
+		[Fact]
+		public void StoringAsFavouriteWhenSignedOutSignsInFirst()
+		{
+			var filter = Saved("HH");
+			var page = OpenIncidentsOn(filter);
+
+			phone.Tap(phone.OnMain(() => page.FindByName<Grid>("GridAskForFavorite").Children.OfType<Label>().First()));
+			phone.SignIn(login: phone.WaitForPage<LoginPage>());
+
+			phone.WaitFor(() => Stored(filter.Name).IsFavorite, "the favourite");
+		}
+
+		[Fact]
+		public void TheHeartTogglesAFavouriteAfterSigningIn()
+		{
+			var filter = Saved("HE");
+			phone.OnMain(() => MySettings.Current.CurrentFilter = filter.Name);
+			var incidents = phone.OpenDetail<IncidentsPage>(0);
+			phone.WaitFor(() => !((IncidentsViewModel)incidents.BindingContext).IsBusy, "the loaded incidents");
+			phone.Tap(phone.OnMain(() => incidents.ToolbarItems.First()));
+			var page = phone.WaitForPage<FilterPage>();
+			FilterCellView Heart() => (FilterCellView)phone.WaitFor(() => page.FindByName<TableSection>("TableSectionFilters").OfType<FilterCell>()
+				.FirstOrDefault(c => ((Filter)c.BindingContext).Name == filter.Name), "the history cell").View;
+
+			phone.Tap(phone.Find<HeartImage>(Heart()));
+			phone.SignIn(login: phone.WaitForPage<LoginPage>());
+			phone.WaitFor(() => Stored(filter.Name).IsFavorite, "the favourite");
+
+			phone.Tap(phone.Find<HeartImage>(Heart()));
+			phone.WaitFor(() => !Stored(filter.Name).IsFavorite, "the removed favourite");
+		}
+
+		[Fact]
+		public void TheFavouritesListCountsAndItsMenuSwitchesTheSettings()
+		{
+			phone.SignIn();
+			var saarland = Saved("SL,RP", favorite: true);
+			Saved("BY,BW", favorite: true);
+			var page = phone.OpenDetail<FavoritesPage>(3);
+			var vm = (FavoritesViewModel)page.BindingContext;
+			var list = page.FindByName<ListView>("ListViewFavorites");
+			phone.WaitFor(() => vm.FiltersSorted.Count >= 3 && !vm.IsBusy, "the favourites");
+
+			var incidents = phone.OnMain(() => DependencyService.Get<IStoreManager>().IncidentStore.GetItemsAsync().Result.ToList());
+			var initial = phone.OnMain(() => vm.FiltersSorted.Single(f => f.IsInitial));
+			Assert.Equal(incidents.Count, initial.IncidentsCount);
+			Assert.Equal(incidents.Count(i => i.CategoryString == "CONSTRUCTION"), initial.ConstructionsCount);
+			var saarlandCount = phone.OnMain(() => vm.FiltersSorted.Single(f => f.Name == saarland.Name).IncidentsCount);
+			Assert.Equal(incidents.Count(i => i.StateString == "Saarland" || i.StateString == "Rheinland-Pfalz"), saarlandCount);
+
+			void Choose(string choice)
+			{
+				var index = phone.OnMain(() => vm.FiltersSorted.ToList().FindIndex(f => f.Name == saarland.Name));
+				var cell = (ViewCell)phone.ScrollTo(list, index);
+				phone.Tap(phone.Find<Image>(cell.View, i => i.GestureRecognizers.Any()));
+				phone.Answer("Edit favourite", choice);
+			}
+
+			Choose("Show at app start");
+			phone.WaitFor(() => vm.FiltersSorted.FirstOrDefault()?.Name == saarland.Name, "the app-start filter first");
+			Assert.Equal(saarland.Name, MySettings.Current.AppStartFilter);
+
+			Choose("Turn notifications off");
+			phone.WaitFor(() => !Stored(saarland.Name).NotificationsEnabled, "the switched notifications");
+
+			Choose("Don't show at app start");
+			phone.WaitFor(() => MySettings.Current.AppStartFilter == null, "the cleared app-start filter");
+
+			// Tapping a favourite shows its incidents.
+			phone.TapRow(list, phone.OnMain(() => vm.FiltersSorted.ToList().FindIndex(f => f.Name == saarland.Name)));
+			phone.WaitForPage<IncidentsPage>();
+			Assert.Equal(saarland.Name, MySettings.Current.CurrentFilter);
+			phone.OnMain(() => phone.Top().Navigation.PopAsync());
+			phone.WaitForPage<FavoritesPage>();
+
+			Choose("Remove");
+			phone.WaitFor(() => vm.FiltersSorted.All(f => f.Name != saarland.Name), "the removed favourite");
+		}
+
+		[Fact]
+		public void TheStoreSyncPullsAndPushesTheFavourites()
+		{
+			phone.SignIn();
+			var mine = Saved("NW", favorite: true);
+			var theirs = Guid.NewGuid().ToString();
+			phone.ServerJson("/filters", $"{{\"id\":\"{theirs}\",\"states\":\"SN\",\"highways\":\"All\",\"roads\":\"All\",\"categories\":\"All\",\"notifications_enabled\":true,\"is_deleted\":false}}");
+
+			void RegularSync()
+			{
+				phone.OnMain(() => MySettings.Current.LastSync = DateTime.UtcNow.AddMinutes(-10));
+				phone.Phone.Pause();
+				phone.Phone.Resume();
+			}
+
+			RegularSync();
+			phone.WaitFor(() => phone.Server("GET", "/filters")["data"].Any(f => f["states"].ToString() == "NW"), "the pushed favourite");
+			phone.WaitFor(() => Stored("SN|All|All|All")?.IsFavorite == true, "the pulled favourite");
+
+			phone.OnMain(() => App.FavoriteService.ToggleFavorite(Stored(mine.Name)).Wait());
+			RegularSync();
+			phone.WaitFor(() => phone.Server("GET", "/filters")["data"].All(f => f["states"].ToString() != "NW"), "the deleted favourite");
+		}
+	}
+}
