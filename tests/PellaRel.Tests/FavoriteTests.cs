@@ -153,5 +153,23 @@ namespace PellaRel.Tests
 			RegularSync();
 			phone.WaitFor(() => phone.Server("GET", "/filters")["data"].All(f => f["states"].ToString() != "NW"), "the deleted favourite");
 		}
+	
+
+		[Fact]
+		public void TheNextStartOpensOnTheAppStartFilter()
+		{
+			var filter = Saved("MV", favorite: true);
+			phone.OnMain(() =>
+			{
+				MySettings.Current.AppStartFilter = filter.Name;
+				MySettings.Current.CurrentFilter = null;
+			});
+
+			phone.Restart();
+
+			Assert.Equal(filter.Name, MySettings.Current.CurrentFilter);
+			var page = phone.WaitForPage<IncidentsPage>();
+			phone.WaitFor(() => ((IncidentsViewModel)page.BindingContext).CurrentFilter?.Name == filter.Name, "the app-start filter");
+		}
 	}
 }

@@ -15,7 +15,7 @@ namespace PellaRel.Tests
 	/// </summary>
 	public partial class PhoneFixture : IDisposable
 	{
-		public Phone Phone { get; }
+		public Phone Phone { get; private set; }
 		public Process ServerProcess { get; }
 		public string ServerUrl { get; }
 
@@ -37,6 +37,16 @@ namespace PellaRel.Tests
 			Assert.Contains("web API stand-in", ServerProcess.StandardOutput.ReadLine());
 			Environment.SetEnvironmentVariable("PELLAREL_API_URL", ServerUrl);
 
+			Phone = Phone.Start();
+		}
+
+		/// <summary>
+		/// The user leaves the app and Android ends it; then the user starts it again.
+		/// </summary>
+		public void Restart()
+		{
+			Phone.Pause();
+			Phone.Stop();
 			Phone = Phone.Start();
 		}
 
