@@ -22,7 +22,7 @@ namespace PellaRel.Droid
         {
             MySettings.Current.PropertyChanged += (sender, e) =>
             {
-                if (e.PropertyName == nameof(MySettings.IsLoggedIn))
+                if (e.PropertyName == nameof(MySettings.IsLoggedIn) || e.PropertyName == nameof(MySettings.UserProfile))
                 {
                     this.SetUsernameText();
                 }

@@ -181,6 +181,13 @@ namespace Xamarin.Forms.Platform.Android
 		/// </summary>
 		public List<Dialog> Dialogs { get; } = new List<Dialog>();
 
+		readonly Dictionary<Cell, global::Android.Views.View> cellViews = new Dictionary<Cell, global::Android.Views.View>();
+
+		/// <summary>
+		/// The Android view that a cell's renderer made for it, or null.
+		/// </summary>
+		public global::Android.Views.View CellViewOf(Cell cell) => cellViews.TryGetValue(cell, out var view) ? view : null;
+
 		/// <summary>
 		/// The renderer made for an element, or null.
 		/// </summary>
@@ -387,7 +394,7 @@ namespace Xamarin.Forms.Platform.Android
 					{
 						var renderer = (CellRenderer)Activator.CreateInstance(type);
 						renderers[element] = renderer;
-						renderer.GetCell(cell, null, null, this);
+						cellViews[cell] = renderer.GetCell(cell, null, null, this);
 					}
 					else if (element is VisualElement visual)
 					{
