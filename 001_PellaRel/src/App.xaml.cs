@@ -125,6 +125,7 @@ namespace PellaRel
 			{
 				await CrossGeolocator.Current.StopListeningAsync();
 				CrossGeolocator.Current.PositionChanged -= PositionChanged;
+				locationListening = false;
 			}
 		}
 

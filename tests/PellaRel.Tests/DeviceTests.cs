@@ -159,7 +159,7 @@ namespace PellaRel.Tests
 			Assert.Contains(events, e => e.Key == "filter" && e.Value?.GetValueOrDefault("states") == "SL");
 			Assert.Contains(events, e => e.Key == "Incident" && e.Value?.GetValueOrDefault("key") == "42");
 			// An exception that was never thrown has no stack trace, so its text goes under "key".
-			Assert.Contains(events, e => e.Key == "handled_exception" && e.Value["key"].Contains("lost"));
+			Assert.Contains(events, e => e.Key == "handled_exception" && e.Value.GetValueOrDefault("key")?.Contains("lost") == true);
 			Assert.Contains(firebase.Events, e => e.Key == "filter" && e.Value.Values.GetValueOrDefault("key") == "states" && e.Value.Values.GetValueOrDefault("value") == "SL");
 			Assert.Equal("Incident-42", firebase.CurrentScreen);
 		}

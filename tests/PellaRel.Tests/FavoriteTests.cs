@@ -165,9 +165,13 @@ namespace PellaRel.Tests
 				MySettings.Current.CurrentFilter = null;
 			});
 
+			var tours = phone.CountLines("[screen] WalkthroughPage");
 			phone.Restart();
 
 			Assert.Equal(filter.Name, MySettings.Current.CurrentFilter);
+			// The walkthrough opens on the first start only.
+			System.Threading.Thread.Sleep(1500);
+			Assert.Equal(tours, phone.CountLines("[screen] WalkthroughPage"));
 			var page = phone.WaitForPage<IncidentsPage>();
 			phone.WaitFor(() => ((IncidentsViewModel)page.BindingContext).CurrentFilter?.Name == filter.Name, "the app-start filter");
 		}

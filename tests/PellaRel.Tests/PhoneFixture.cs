@@ -63,6 +63,15 @@ namespace PellaRel.Tests
 			}
 		}
 
+		/// <summary>
+		/// How many lines the phone has shown that start with the text.
+		/// </summary>
+		public int CountLines(string text)
+		{
+			lock (Xamarin.Forms.Platform.Android.Screen.Lines)
+				return Xamarin.Forms.Platform.Android.Screen.Lines.Count(l => l.StartsWith(text));
+		}
+
 		public bool HasLine(string text)
 		{
 			lock (Screen.Lines)
