@@ -168,6 +168,8 @@ namespace PellaRel.Tests
 		[InlineData("de_DE", "de-DE")]
 		[InlineData("gsw_CH", "de-CH")]
 		[InlineData("en_US", "en-US")]
+		[InlineData("de_XX", "de")]
+		[InlineData("xx_YY", "en")]
 		public void TheDeviceLocaleSetsTheCulture(string locale, string culture)
 		{
 			try

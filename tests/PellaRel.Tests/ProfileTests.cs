@@ -42,6 +42,7 @@ namespace PellaRel.Tests
 			phone.Tap(suggestions[0]);
 			Assert.Equal("VW Golf", page.FindByName<Entry>("EntryCar").Text);
 
+			phone.WaitFor(() => !((ProfileViewModel)page.BindingContext).IsBusy, "the loaded profile");
 			phone.Tap("Save");
 			phone.WaitFor(() => !(phone.Top() is ProfileCreatePage), "the saved profile");
 			var user = phone.Server("GET", "/users")["data"];
@@ -71,6 +72,8 @@ namespace PellaRel.Tests
 			Assert.Equal(ShortDate(new DateTime(1985, 12, 24)), page.FindByName<Entry>("EntryBirthday").Text);
 
 			phone.Type(page.FindByName<Entry>("EntryCar"), "Škoda Octavia");
+			// Done waits until the profile has loaded.
+			phone.WaitFor(() => !((ProfileViewModel)page.BindingContext).IsBusy, "the loaded profile");
 			phone.Tap(phone.OnMain(() => page.ToolbarItems.First()));
 			phone.WaitFor(() => !(phone.Top() is ProfileUpdatePage), "the saved profile");
 			Assert.Equal("Škoda Octavia", phone.Server("GET", "/users")["data"]["car"].ToString());
