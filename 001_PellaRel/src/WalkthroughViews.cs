@@ -3,7 +3,6 @@
  * its text.
  */
 using Xamarin.Forms;
-using PellaRel.Resx;
 
 namespace PellaRel
 {

@@ -272,6 +272,16 @@ namespace Xamarin.Forms.Platform.Android
 		static readonly System.Reflection.PropertyInfo IsPlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled",
 			System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
 
+		// The pages shown together with a page: a flyout's menu and detail, a container's current page.
+		static IEnumerable<Page> ShownWith(Page page)
+		{
+			if (page is FlyoutPage flyout)
+				return new[] { flyout.Flyout, flyout.Detail };
+			if (page is IPageContainer<Page> container && container.CurrentPage != null && container.CurrentPage != page)
+				return new[] { container.CurrentPage };
+			return Enumerable.Empty<Page>();
+		}
+
 		internal void Show(Page page)
 		{
 			if (!shown.Contains(page))
@@ -282,34 +292,19 @@ namespace Xamarin.Forms.Platform.Android
 			IsPlatformEnabled.SetValue(page, true);
 			page.SendAppearing();
 			Screen.Print($"[screen] {page.GetType().Name}{(string.IsNullOrEmpty(page.Title) ? "" : " \"" + page.Title + "\"")}");
-			if (page is FlyoutPage flyout)
-			{
-				Show(flyout.Flyout);
-				Show(flyout.Detail);
-			}
-			else if (page is IPageContainer<Page> container && container.CurrentPage != null && container.CurrentPage != page)
-			{
-				Show(container.CurrentPage);
-			}
-			else
-			{
+			var inner = ShownWith(page).ToList();
+			foreach (var child in inner)
+				Show(child);
+			if (inner.Count == 0)
 				CreateRenderers(page);
-			}
 		}
 
 		internal void Hide(Page page)
 		{
 			shown.Remove(page);
 			page.SendDisappearing();
-			if (page is FlyoutPage flyout)
-			{
-				Hide(flyout.Flyout);
-				Hide(flyout.Detail);
-			}
-			else if (page is IPageContainer<Page> container && container.CurrentPage != null && container.CurrentPage != page)
-			{
-				Hide(container.CurrentPage);
-			}
+			foreach (var child in ShownWith(page))
+				Hide(child);
 		}
 
 		// Pushes, pops and detail changes show and hide pages as Android's renderers do.
@@ -320,37 +315,14 @@ namespace Xamarin.Forms.Platform.Android
 			if (page is NavigationPage navigation)
 			{
 				var controller = (INavigationPageController)navigation;
-				// The old page disappears and the new one appears before the navigation's task ends.
-				controller.PushRequested += (sender, e) =>
+				// The page under the one pushed or popped; while it is not in the stack, the current one.
+				Page Below(Page top)
 				{
 					var pages = controller.Pages.ToList();
-					var old = pages.Contains(e.Page) ? pages.TakeWhile(p => p != e.Page).LastOrDefault() : navigation.CurrentPage;
-					var done = new TaskCompletionSource<bool>();
-					e.Task = done.Task;
-					Device.BeginInvokeOnMainThread(() =>
-					{
-						if (old != null && shown.Contains(old))
-							Hide(old);
-						if (shown.Contains(navigation))
-							Show(e.Page);
-						done.SetResult(true);
-					});
-				};
-				controller.PopRequested += (sender, e) =>
-				{
-					var pages = controller.Pages.ToList();
-					var below = pages.Contains(e.Page) ? pages.TakeWhile(p => p != e.Page).LastOrDefault() : navigation.CurrentPage;
-					var done = new TaskCompletionSource<bool>();
-					e.Task = done.Task;
-					Device.BeginInvokeOnMainThread(() =>
-					{
-						if (shown.Contains(e.Page))
-							Hide(e.Page);
-						if (below != null && shown.Contains(navigation))
-							Show(below);
-						done.SetResult(true);
-					});
-				};
+					return pages.Contains(top) ? pages.TakeWhile(p => p != top).LastOrDefault() : navigation.CurrentPage;
+				}
+				controller.PushRequested += (sender, e) => e.Task = Switch(navigation, Below(e.Page), e.Page);
+				controller.PopRequested += (sender, e) => e.Task = Switch(navigation, e.Page, Below(e.Page));
 			}
 			if (page is FlyoutPage flyout)
 			{
@@ -366,6 +338,21 @@ namespace Xamarin.Forms.Platform.Android
 						Show(detail);
 				};
 			}
+		}
+
+		// The old page disappears and the new one appears before the navigation's task ends.
+		Task<bool> Switch(NavigationPage navigation, Page from, Page to)
+		{
+			var done = new TaskCompletionSource<bool>();
+			Device.BeginInvokeOnMainThread(() =>
+			{
+				if (from != null && shown.Contains(from))
+					Hide(from);
+				if (to != null && shown.Contains(navigation))
+					Show(to);
+				done.SetResult(true);
+			});
+			return done.Task;
 		}
 
 		void CreateRenderers(Element element)
