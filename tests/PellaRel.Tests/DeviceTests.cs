@@ -207,9 +207,7 @@ namespace PellaRel.Tests
 		public void TheRenderersDropTheBordersShowThePlaceholderAndMirrorTheCheckmarks()
 		{
 			phone.SignIn();
-			var settings = phone.OpenDetail<SettingsPage>(4);
-			phone.Tap(phone.Find<UserCell>(settings));
-			var profile = phone.WaitForPage<ProfileUpdatePage>();
+			var profile = phone.OpenProfileUpdate();
 			var entry = (NoBorderEntryRenderer)phone.Phone.Activity.RendererOf(profile.FindByName<Entry>("EntryCar"));
 			Assert.Null(entry.Control.Background);
 			var picker = (NoBorderPickerRenderer)phone.Phone.Activity.RendererOf(profile.FindByName<Picker>("PickerGender"));

@@ -30,9 +30,7 @@ namespace PellaRel.Tests
 		IncidentsPage OpenIncidentsOn(Filter filter)
 		{
 			phone.OnMain(() => MySettings.Current.CurrentFilter = filter.Name);
-			var page = phone.OpenDetail<IncidentsPage>(0);
-			phone.WaitFor(() => !((IncidentsViewModel)page.BindingContext).IsBusy, "the loaded incidents");
-			return page;
+			return phone.OpenIncidents();
 		}
 
 		[Fact]
@@ -68,10 +66,7 @@ namespace PellaRel.Tests
 		{
 			var filter = Saved("HE");
 			phone.OnMain(() => MySettings.Current.CurrentFilter = filter.Name);
-			var incidents = phone.OpenDetail<IncidentsPage>(0);
-			phone.WaitFor(() => !((IncidentsViewModel)incidents.BindingContext).IsBusy, "the loaded incidents");
-			phone.Tap(phone.OnMain(() => incidents.ToolbarItems.First()));
-			var page = phone.WaitForPage<FilterPage>();
+			var page = phone.OpenFilter();
 			FilterCellView Heart() => (FilterCellView)phone.WaitFor(() => page.FindByName<TableSection>("TableSectionFilters").OfType<FilterCell>()
 				.FirstOrDefault(c => ((Filter)c.BindingContext).Name == filter.Name), "the history cell").View;
 

@@ -28,15 +28,6 @@ namespace PellaRel.Tests
 			phone.Reset();
 		}
 
-		FilterPage OpenFilter()
-		{
-			var incidents = phone.OpenDetail<IncidentsPage>(0);
-			// The filter waits while the incidents load (and, with ads, a while longer).
-			phone.WaitFor(() => !((IncidentsViewModel)incidents.BindingContext).IsBusy, "the loaded incidents");
-			phone.Tap(phone.OnMain(() => incidents.ToolbarItems.First()));
-			return phone.WaitForPage<FilterPage>();
-		}
-
 		FilterOptionsPage OpenOptions(FilterPage page, string cell)
 		{
 			phone.Tap(page.FindByName<Cell>(cell));
@@ -53,7 +44,7 @@ namespace PellaRel.Tests
 		[Fact]
 		public void OptionsNarrowTheHighwaysAndTheSavedFilterBecomesCurrent()
 		{
-			var page = OpenFilter();
+			var page = phone.OpenFilter();
 			var states = OpenOptions(page, "FilterStatesCellView");
 			phone.Tap(phone.Find<TextCell>(states, c => c.Text == "Deselect all"));
 			Assert.All(phone.OnMain(() => PhoneFixture.Descendants(states).OfType<CheckmarkCellView>().ToList()), c => Assert.False(c.IsChecked));
@@ -77,7 +68,7 @@ namespace PellaRel.Tests
 		[Fact]
 		public void MoreThanFiveOrNoOptionsAreRefused()
 		{
-			var states = OpenOptions(OpenFilter(), "FilterStatesCellView");
+			var states = OpenOptions(phone.OpenFilter(), "FilterStatesCellView");
 			phone.Tap(phone.Find<TextCell>(states, c => c.Text == "Deselect all"));
 			Done(states);
 			phone.Answer("Invalid selection", "OK");
@@ -96,7 +87,7 @@ namespace PellaRel.Tests
 		[Fact]
 		public void LeavingWithoutACategoryAlertsAndResetsTheFilter()
 		{
-			var page = OpenFilter();
+			var page = phone.OpenFilter();
 			var categories = OpenOptions(page, "FilterCategoriesCellView");
 			phone.Tap(phone.Find<TextCell>(categories, c => c.Text == "Deselect all"));
 			phone.OnMain(() => phone.Top().Navigation.PopAsync());
@@ -107,7 +98,7 @@ namespace PellaRel.Tests
 			Assert.Null(MySettings.Current.CurrentFilter);
 
 			// Reset checks every option again.
-			page = OpenFilter();
+			page = phone.OpenFilter();
 			phone.Tap(phone.Find<TextCell>(page, c => c.Text == "Reset"));
 			phone.WaitFor(() => page.FindByName<TextCell>("FilterCategoriesCellView").Detail == "All", "the reset options");
 		}
@@ -117,7 +108,7 @@ namespace PellaRel.Tests
 		{
 			var store = DependencyService.Get<IStoreManager>().FilterStore;
 			phone.OnMain(() => store.InsertAsync(new Filter { SelectedStates = "BY", SelectedHighways = "All", SelectedRoads = "All", SelectedCategories = "All" }).Wait());
-			var page = OpenFilter();
+			var page = phone.OpenFilter();
 			var history = phone.WaitFor(() => page.FindByName<TableSection>("TableSectionFilters").OfType<FilterCell>().ToList() is var cells && cells.Count > 1 ? cells : null, "the history");
 			Assert.True(((Filter)history[0].BindingContext).IsInitial);
 			Assert.Contains(history, c => ((Filter)c.BindingContext).Name == "BY|All|All|All");

@@ -65,9 +65,7 @@ namespace PellaRel.Tests
 			phone.SignIn();
 			phone.ServerJson("/users", "{\"realname\":\"Max\",\"birthday\":\"1985-12-24\",\"car\":\"Opel Corsa\"}");
 
-			var settings = phone.OpenDetail<SettingsPage>(4);
-			phone.Tap(phone.Find<UserCell>(settings));
-			var page = phone.WaitForPage<ProfileUpdatePage>();
+			var page = phone.OpenProfileUpdate();
 			phone.WaitFor(() => page.FindByName<Entry>("EntryRealname").Text == "Max", "the loaded profile");
 			Assert.Equal(ShortDate(new DateTime(1985, 12, 24)), page.FindByName<Entry>("EntryBirthday").Text);
 
@@ -83,9 +81,7 @@ namespace PellaRel.Tests
 		public void ThePhotoIsTakenPickedAndRemovedOnTheServer()
 		{
 			phone.SignIn();
-			var settings = phone.OpenDetail<SettingsPage>(4);
-			phone.Tap(phone.Find<UserCell>(settings));
-			phone.WaitForPage<ProfileUpdatePage>();
+			phone.OpenProfileUpdate();
 			string Avatar() => phone.Server("GET", "/users")["data"]["avatars"]["small"].ToString();
 
 			foreach (var (choice, version) in new[] { ("Take photo", "/1/"), ("Choose from library", "/2/") })

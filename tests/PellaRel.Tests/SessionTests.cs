@@ -17,12 +17,6 @@ namespace PellaRel.Tests
 			phone.Reset();
 		}
 
-		void OpenProfileUpdate()
-		{
-			phone.Tap(phone.Find<UserCell>(phone.OpenDetail<SettingsPage>(4)));
-			phone.WaitForPage<ProfileUpdatePage>();
-		}
-
 		[Fact]
 		public void AnExpiredTokenIsRefreshedAndTheCallRetried()
 		{
@@ -31,7 +25,7 @@ namespace PellaRel.Tests
 			phone.OnMain(() => MySettings.Current.UserProfile = new User { Email = "someone else", Avatar = Avatar.Default });
 			Thread.Sleep(4500);
 
-			OpenProfileUpdate();
+			phone.OpenProfileUpdate();
 
 			phone.WaitFor(() => MySettings.Current.UserProfile.Email == email, "the profile after the refresh");
 			Assert.NotEqual(expired, MySettings.Current.AuthenticationToken);
@@ -44,7 +38,7 @@ namespace PellaRel.Tests
 			phone.SignIn();
 			phone.OnMain(() => MySettings.Current.AuthenticationToken = "not.issued.here");
 
-			OpenProfileUpdate();
+			phone.OpenProfileUpdate();
 
 			phone.Answer("Sign-in required", "Log in again");
 			Assert.False(MySettings.Current.IsLoggedIn);

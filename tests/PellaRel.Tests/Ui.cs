@@ -177,6 +177,36 @@ namespace PellaRel.Tests
 		}
 
 		/// <summary>
+		/// Opens the incidents from the menu and waits until they have loaded.
+		/// </summary>
+		public IncidentsPage OpenIncidents()
+		{
+			var page = OpenDetail<IncidentsPage>(0);
+			WaitFor(() => !((IncidentsViewModel)page.BindingContext).IsBusy, "the loaded incidents");
+			return page;
+		}
+
+		/// <summary>
+		/// Opens the filter from the incidents' toolbar; it waits while the incidents load (and,
+		/// with ads, a while longer).
+		/// </summary>
+		public FilterPage OpenFilter()
+		{
+			var incidents = OpenIncidents();
+			Tap(OnMain(() => incidents.ToolbarItems.First()));
+			return WaitForPage<FilterPage>();
+		}
+
+		/// <summary>
+		/// Opens the profile from the user cell of the settings.
+		/// </summary>
+		public ProfileUpdatePage OpenProfileUpdate()
+		{
+			Tap(Find<UserCell>(OpenDetail<SettingsPage>(4)));
+			return WaitForPage<ProfileUpdatePage>();
+		}
+
+		/// <summary>
 		/// Scrolls a list until the row at the index shows; gives its cell.
 		/// </summary>
 		public Cell ScrollTo(ListView list, int index) => OnMain(() => Phone.Activity.ScrollTo(list, index));
