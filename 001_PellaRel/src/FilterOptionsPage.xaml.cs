@@ -50,6 +50,7 @@ namespace PellaRel
 		private void UpdatePage ()
 		{
 			UpdateToggleText ();
+			TableSectionOptions.Clear ();
 			foreach (var option in vm.Options) {
 				TableSectionOptions.Add (new CheckmarkCellView {
 					BindingContext = option

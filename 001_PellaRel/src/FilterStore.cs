@@ -78,7 +78,7 @@ namespace PellaRel
             foreach (Filter item in dirtyFilters)
             {
                 bool isDeleted = false;
-                if (!item.IsFavorite)
+                if (!item.IsFavorite && !item.IsDeleted)
                 {
                     item.IsDeleted = true;
                     isDeleted = true;

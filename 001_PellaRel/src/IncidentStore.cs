@@ -94,7 +94,9 @@ namespace PellaRel
 				await PullLatestAsync();
 			}
 
-			var tempList = (await base.GetItemsAsync(false)).ToList();
+			var tempList = forceRefresh
+				? Database.Connection.Table<Incident>().Where(arg => arg.RequestedAt == requestedAt).ToList()
+				: (await base.GetItemsAsync(false)).ToList();
 			var mapped = await MapIncidentsAsync(tempList);
 
 			items = mapped.ToList();

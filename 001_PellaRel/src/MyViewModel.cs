@@ -28,6 +28,7 @@ namespace PellaRel
 		public MyViewModel()
 		{
 			isConnected = Settings.IsConnected;
+			isNotConnected = !isConnected;
 
 			// Each derived property below reads the settings, so a settings change is re-raised
 			// under every name that depends on it; a sign-in, for example, refreshes five bound

@@ -46,6 +46,11 @@ namespace PellaRel.Tests
 		{
 			var page = phone.OpenFilter();
 			var states = OpenOptions(page, "FilterStatesCellView");
+			// The login, opened from the menu header and closed again, leaves the same 16 rows.
+			phone.OpenLogin();
+			phone.OnMain(() => Application.Current.MainPage.Navigation.PopModalAsync());
+			phone.WaitForPage<FilterOptionsPage>();
+			Assert.Equal(16, phone.OnMain(() => PhoneFixture.Descendants(states).OfType<CheckmarkCellView>().Count()));
 			phone.Tap(phone.Find<TextCell>(states, c => c.Text == "Deselect all"));
 			Assert.All(phone.OnMain(() => PhoneFixture.Descendants(states).OfType<CheckmarkCellView>().ToList()), c => Assert.False(c.IsChecked));
 			phone.Tap(Option(states, "Saarland"));
@@ -89,6 +94,8 @@ namespace PellaRel.Tests
 		{
 			var page = phone.OpenFilter();
 			var categories = OpenOptions(page, "FilterCategoriesCellView");
+			// Every category shows its translated name, none its raw upper-case one.
+			Assert.DoesNotContain(phone.OnMain(() => PhoneFixture.Descendants(categories).OfType<CheckmarkCellView>().Select(c => c.Text).ToList()), text => text == text.ToUpperInvariant());
 			phone.Tap(phone.Find<TextCell>(categories, c => c.Text == "Deselect all"));
 			phone.OnMain(() => phone.Top().Navigation.PopAsync());
 			phone.WaitForPage<FilterPage>();
@@ -120,6 +127,10 @@ namespace PellaRel.Tests
 			phone.Tap(page.FindByName<TableSection>("TableSectionFilters").OfType<FilterCell>().First());
 			phone.WaitFor(() => phone.Top() is IncidentsPage, "the incidents");
 			Assert.Equal("All|All|All|All", MySettings.Current.CurrentFilter);
+
+			// The removed filter stays removed after the store sync of a sign-in.
+			phone.SignIn();
+			Assert.Null(phone.OnMain(() => store.GetItemAsync("BY|All|All|All").Result));
 		}
 	}
 }

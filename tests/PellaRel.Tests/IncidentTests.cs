@@ -20,43 +20,47 @@ namespace PellaRel.Tests
 		[Fact]
 		public void TheListLoadsTheNearestIncidentsAndMorePagesToTheEnd()
 		{
-			// Nothing cached yet, as on a fresh install.
+			// Nothing cached yet, as on a fresh install; the second opening finds the first one's
+			// incidents in the database, as the next start does.
 			phone.OnMain(() => Database.Connection.DeleteAll<Incident>());
-			var page = phone.OpenDetail<IncidentsPage>(0);
-			var vm = (IncidentsViewModel)page.BindingContext;
-			var list = page.FindByName<InfiniteListView>("ListViewIncidents");
-			phone.WaitFor(() => vm.IncidentsSorted.Count >= 10, "the first page");
-
-			var here = MyHelper.CurrentPosition;
-			var distances = phone.OnMain(() => vm.IncidentsSorted.Select(i => here.DistanceTo(i.Position)).ToList());
-			Assert.Equal(distances.OrderBy(d => d), distances);
-			var market = phone.OnMain(() => vm.IncidentsSorted.Single(i => i.StreetString == "K12"));
-			Assert.Same(Road.Default, market.Street);
-			var first = phone.OnMain(() => vm.IncidentsSorted[0]);
-			Assert.Equal("A620", first.Street.Name);
-			Assert.Equal("SL", first.State.ShortName);
-			Assert.Equal("CONGESTION", first.Category.Name);
-
-			var cell = (IncidentCellView)((ViewCell)phone.ScrollTo(list, 0)).View;
-			Assert.Equal("A620", PhoneFixture.Descendants(cell).OfType<StreetSignView>().Single().Street);
-			Assert.Equal("~12 min", ((Label)PhoneFixture.Descendants(cell).OfType<DelayView>().Single().Content).Text);
-			Assert.Equal("~3 km", ((Label)PhoneFixture.Descendants(cell).OfType<ExtentView>().Single().Content).Text);
-			Assert.Equal("Saarlouis > Saarbrücken", PhoneFixture.Descendants(cell).OfType<Label>().First(l => l.FormattedText != null).FormattedText.ToString());
-
-			// Each time the last row shows, the next page loads, until all 31 have come.
-			for (var pages = 1; pages < 4; pages++)
+			for (var opening = 0; opening < 2; opening++)
 			{
-				var count = phone.OnMain(() => vm.IncidentsSorted.Count);
-				phone.ScrollTo(list, count - 1);
-				phone.WaitFor(() => vm.IncidentsSorted.Count > count && !vm.IsLoadingMore, "the next page");
+				var page = phone.OpenDetail<IncidentsPage>(0);
+				var vm = (IncidentsViewModel)page.BindingContext;
+				var list = page.FindByName<InfiniteListView>("ListViewIncidents");
+				phone.WaitFor(() => vm.IncidentsSorted.Count > 0, "the first page");
+				Assert.Equal(10, phone.OnMain(() => vm.IncidentsSorted.Count));
+
+				var here = MyHelper.CurrentPosition;
+				var distances = phone.OnMain(() => vm.IncidentsSorted.Select(i => here.DistanceTo(i.Position)).ToList());
+				Assert.Equal(distances.OrderBy(d => d), distances);
+				var market = phone.OnMain(() => vm.IncidentsSorted.Single(i => i.StreetString == "K12"));
+				Assert.Same(Road.Default, market.Street);
+				var first = phone.OnMain(() => vm.IncidentsSorted[0]);
+				Assert.Equal("A620", first.Street.Name);
+				Assert.Equal("SL", first.State.ShortName);
+				Assert.Equal("CONGESTION", first.Category.Name);
+
+				var cell = (IncidentCellView)((ViewCell)phone.ScrollTo(list, 0)).View;
+				Assert.Equal("A620", PhoneFixture.Descendants(cell).OfType<StreetSignView>().Single().Street);
+				Assert.Equal("~12 min", ((Label)PhoneFixture.Descendants(cell).OfType<DelayView>().Single().Content).Text);
+				Assert.Equal("~3 km", ((Label)PhoneFixture.Descendants(cell).OfType<ExtentView>().Single().Content).Text);
+				Assert.Equal("Saarlouis > Saarbrücken", PhoneFixture.Descendants(cell).OfType<Label>().First(l => l.FormattedText != null).FormattedText.ToString());
+
+				// Each time the last row shows, the next page loads, until all 31 have come.
+				foreach (var expected in new[] { 20, 30, 31 })
+				{
+					var count = phone.OnMain(() => vm.IncidentsSorted.Count);
+					phone.ScrollTo(list, count - 1);
+					phone.WaitFor(() => vm.IncidentsSorted.Count > count && !vm.IsLoadingMore, "the next page");
+					Assert.Equal(expected, phone.OnMain(() => vm.IncidentsSorted.Count));
+				}
+				phone.ScrollTo(list, 30);
+				System.Threading.Thread.Sleep(500);
+				Assert.False(phone.OnMain(() => DependencyService.Get<IStoreManager>().IncidentStore.MoreItemsAvailable));
+				Assert.Equal(31, phone.OnMain(() => vm.IncidentsSorted.Count));
+				Assert.Equal(31, phone.OnMain(() => vm.IncidentsSorted.Select(i => i.Id).Distinct().Count()));
 			}
-			var all = phone.OnMain(() => vm.IncidentsSorted.Count);
-			phone.ScrollTo(list, all - 1);
-			System.Threading.Thread.Sleep(500);
-			Assert.False(phone.OnMain(() => DependencyService.Get<IStoreManager>().IncidentStore.MoreItemsAvailable));
-			Assert.Equal(all, phone.OnMain(() => vm.IncidentsSorted.Count));
-			Assert.Equal(all, phone.OnMain(() => vm.IncidentsSorted.Select(i => i.Id).Distinct().Count()));
-			Assert.Equal(31, all);
 		}
 
 		[Fact]
@@ -73,6 +77,9 @@ namespace PellaRel.Tests
 
 			phone.OnMain(() => Plugin.Connectivity.CrossConnectivity.Current.AirplaneMode = true);
 			phone.WaitFor(() => page.FindByName<Grid>("GridNoInternetConnection").IsVisible, "the offline banner");
+			// A page opened while offline shows it too.
+			var offline = phone.OpenDetail<IncidentsPage>(0);
+			phone.WaitFor(() => offline.FindByName<Grid>("GridNoInternetConnection").IsVisible, "the offline banner of a new page");
 		}
 
 		[Fact]
@@ -86,6 +93,10 @@ namespace PellaRel.Tests
 			phone.TapRow(page.FindByName<InfiniteListView>("ListViewIncidents"), 0);
 
 			var details = phone.WaitForPage<IncidentPage>();
+			// Its category by name and its time, local and short.
+			var texts = phone.OnMain(() => PhoneFixture.Descendants(details).OfType<Label>().Select(l => l.Text).ToList());
+			Assert.Contains("Congestion", texts);
+			Assert.Contains(phone.OnMain(() => incident.UpdatedAt.ToLocalTime().ToString("t")), texts);
 			var map = details.FindByName<Map>("MapIncident");
 			var pin = phone.WaitFor(() => map.Pins.SingleOrDefault(), "the pin");
 			Assert.Equal($"{MyHelper.CurrentPosition.MetersAway(incident.Position)} away", pin.Label);
