@@ -40,6 +40,7 @@ namespace PellaRel
 
 			if (result && MySettings.Current.IsLoggedIn) {
 				MessagingService.Current.SendMessage("initial_sync");
+				await Navigation.PopModalAsync ();
 			}
 		}
 

@@ -42,7 +42,7 @@ namespace PellaRel.Droid
             {
                 var adView = new AdView(Context);
                 adView.AdSize = AdSize.SmartBanner;
-                adView.AdUnitId = e.NewElement.AdUnitId;
+                adView.AdUnitId = e.NewElement.AdUnitId ?? DebugAdmobID;
                 adView.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.WrapContent, LinearLayout.LayoutParams.WrapContent);
                 var adParams = new AdRequest.Builder();
 

@@ -9,6 +9,13 @@ namespace Java.Lang
 	public class Object : Android.Runtime.IJavaObject
 	{
 	}
+
+	public class IllegalStateException : System.Exception
+	{
+		public IllegalStateException(string message) : base(message)
+		{
+		}
+	}
 }
 
 namespace Java.Util
@@ -25,11 +32,12 @@ namespace Java.Util
 		static Locale defaultLocale;
 
 		/// <summary>
-		/// The device's locale, from the machine's culture unless set.
+		/// The device's locale, from the machine's culture unless set; en_US when the machine gives
+		/// none, as a device always has a locale.
 		/// </summary>
 		public static Locale Default
 		{
-			get { return defaultLocale ?? new Locale(CultureInfo.CurrentCulture.Name.Replace('-', '_')); }
+			get { return defaultLocale ?? new Locale(CultureInfo.CurrentCulture.Name == "" ? "en_US" : CultureInfo.CurrentCulture.Name.Replace('-', '_')); }
 			set { defaultLocale = value; }
 		}
 

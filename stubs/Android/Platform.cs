@@ -103,6 +103,12 @@ namespace Xamarin.Forms.Platform.Android
 				SetNativeControl(new EditText(Context) { Background = new global::Android.Graphics.Drawables.Drawable() });
 			Control.Text = e.NewElement.SelectedItem?.ToString();
 		}
+
+		protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			if (e.PropertyName == Picker.SelectedIndexProperty.PropertyName || e.PropertyName == Picker.ItemsSourceProperty.PropertyName)
+				Control.Text = Element.SelectedItem?.ToString();
+		}
 	}
 
 	public class BaseCellView : LinearLayout

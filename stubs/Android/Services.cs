@@ -72,6 +72,8 @@ namespace Android.Gms.Ads
 
 		public void LoadAd(AdRequest request)
 		{
+			if (AdSize == null || string.IsNullOrEmpty(AdUnitId))
+				throw new Java.Lang.IllegalStateException("The ad size and ad unit ID must be set before loadAd is called.");
 			lock (Requests)
 				Requests.Add(AdUnitId);
 		}

@@ -111,7 +111,7 @@ namespace PellaRel.Tests
 			phone.OpenLogin();
 			phone.Tap("Sign up");
 			phone.Tap(phone.Find<Button>(phone.WaitForPage<RegisterPage>(), b => b.Text == "Continue with Facebook"));
-			phone.WaitFor(() => MySettings.Current.IsLoggedIn, "the Facebook sign-up");
+			phone.WaitFor(() => MySettings.Current.IsLoggedIn && !(phone.Top() is RegisterPage), "the Facebook sign-up");
 			Assert.Equal(first, phone.Server("GET", "/users")["data"]["email"].ToString());
 		}
 

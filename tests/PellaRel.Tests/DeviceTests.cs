@@ -170,16 +170,21 @@ namespace PellaRel.Tests
 		[InlineData("en_US", "en-US")]
 		[InlineData("de_XX", "de")]
 		[InlineData("xx_YY", "en")]
+		[InlineData(null, "en-US")]
 		public void TheDeviceLocaleSetsTheCulture(string locale, string culture)
 		{
+			var machine = CultureInfo.CurrentCulture;
 			try
 			{
-				Java.Util.Locale.Default = new Java.Util.Locale(locale);
+				// Without a locale set, the device's own, on a machine with no culture (LANG=C).
+				CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+				Java.Util.Locale.Default = locale == null ? null : new Java.Util.Locale(locale);
 				Assert.Equal(culture, DependencyService.Get<ILocalize>().GetCurrentCultureInfo().Name);
 			}
 			finally
 			{
 				Java.Util.Locale.Default = null;
+				CultureInfo.CurrentCulture = machine;
 			}
 		}
 
@@ -193,7 +198,8 @@ namespace PellaRel.Tests
 			try
 			{
 				Android.Util.DisplayMetrics.Screen = new Android.Util.DisplayMetrics { HeightPixels = pixels, Density = density };
-				var banner = new AdMobView { AdUnitId = "unit" };
+				// As the pages declare it, without an ad unit id.
+				var banner = new AdMobView();
 				phone.OnMain(() => new AdMobRenderer(phone.Phone.Activity).SetElement(banner));
 				Assert.Equal(height, banner.HeightRequest);
 			}

@@ -63,11 +63,13 @@ namespace PellaRel.Tests
 		public void TheProfileUpdateLoadsFromTheServerAndSavesTheChanges()
 		{
 			phone.SignIn();
-			phone.ServerJson("/users", "{\"realname\":\"Max\",\"birthday\":\"1985-12-24\",\"car\":\"Opel Corsa\"}");
+			phone.ServerJson("/users", "{\"realname\":\"Max\",\"gender\":\"m\",\"birthday\":\"1985-12-24\",\"car\":\"Opel Corsa\"}");
 
 			var page = phone.OpenProfileUpdate();
 			phone.WaitFor(() => page.FindByName<Entry>("EntryRealname").Text == "Max", "the loaded profile");
 			Assert.Equal(ShortDate(new DateTime(1985, 12, 24)), page.FindByName<Entry>("EntryBirthday").Text);
+			var gender = (Droid.NoBorderPickerRenderer)phone.OnMain(() => phone.Phone.Activity.RendererOf(page.FindByName<Picker>("PickerGender")));
+			Assert.Equal("Male", gender.Control.Text);
 
 			phone.Type(page.FindByName<Entry>("EntryCar"), "Škoda Octavia");
 			// Done waits until the profile has loaded.
