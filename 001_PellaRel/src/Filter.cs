@@ -23,6 +23,7 @@ namespace PellaRel
                     .Replace("CLOSURE", Resources.CheckableCategoryClosure)
                     .Replace("CONGESTION", Resources.CheckableCategoryCongestion)
                     .Replace("CONSTRUCTION", Resources.CheckableCategoryConstruction)
+                    .Replace("HAZARD", Resources.CheckableCategoryHazard)
                     .Replace("OBSTRUCTION", Resources.CheckableCategoryObstruction)
                     .Replace("OTHER", Resources.CheckableCategoryOther)
                     .Replace("PLANNED", Resources.CheckableCategoryPlanned)

@@ -10,10 +10,10 @@ namespace PellaRel.Tests
 		public void DisplayNameTranslatesCategoriesAndNamesTheInitialFilter()
 		{
 			var initial = new Filter { SelectedStates = "All", SelectedHighways = "All", SelectedRoads = "All", SelectedCategories = "All" };
-			var roadworks = new Filter { SelectedStates = "SL", SelectedHighways = "All", SelectedRoads = "All", SelectedCategories = "CONSTRUCTION,ACCIDENT" };
+			var roadworks = new Filter { SelectedStates = "SL", SelectedHighways = "All", SelectedRoads = "All", SelectedCategories = "CONSTRUCTION,HAZARD" };
 
 			Assert.Equal("All incidents", initial.DisplayName);
-			Assert.Equal("SL|Roadworks,Accident", roadworks.DisplayName);
+			Assert.Equal("SL|Roadworks,Hazard", roadworks.DisplayName);
 		}
 	}
 
