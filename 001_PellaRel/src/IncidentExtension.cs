@@ -22,14 +22,11 @@ namespace PellaRel
                 list = list.Where(arg => filter.States.Select(arg2 => arg2.Name).Contains(arg.StateString)).ToList();
             }
 
-            if (!filter.AllHighways) {
-                list = list.Where(arg => filter.Highways.Select(arg2 => arg2.Name).Contains(arg.StreetString)).ToList();
-            }
-
             // Highways and roads both match StreetString, so when both are restricted an
-            // incident's street must appear in both lists.
-            if (!filter.AllRoads) {
-                list = list.Where(arg => filter.Roads.Select(arg2 => arg2.Name).Contains(arg.StreetString)).ToList();
+            // incident's street must appear in either list.
+            if (!filter.AllHighways || !filter.AllRoads) {
+                list = list.Where(arg => (!filter.AllHighways && filter.Highways.Select(arg2 => arg2.Name).Contains(arg.StreetString))
+                    || (!filter.AllRoads && filter.Roads.Select(arg2 => arg2.Name).Contains(arg.StreetString))).ToList();
             }
 
             if (!filter.AllCategories) {

@@ -44,7 +44,7 @@ namespace PellaRel
                 }
                 else
                 {
-                    gender = "f";
+                    gender = String.IsNullOrWhiteSpace(value) ? string.Empty : "f";
                 }
             }
         }

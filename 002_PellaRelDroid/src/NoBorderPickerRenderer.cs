@@ -41,7 +41,7 @@ namespace PellaRel.Droid
         private void UpdatePlaceholder()
         {
             var c = Element as NoBorderPicker;
-            Control.Text = c.Placeholder;
+            Control.Hint = c.Placeholder;
             Control.SetHintTextColor(c.PlaceholderColor.ToAndroid());
         }
     }

@@ -190,6 +190,11 @@ namespace Android.Widget
 					Xamarin.Forms.Platform.Android.Screen.Print($"[text] {LayoutInflater.NameOf("Id", Id)}: {value}");
 			}
 		}
+
+		/// <summary>
+		/// The text shown while there is none.
+		/// </summary>
+		public string Hint { get; set; }
 	}
 
 	public class EditText : TextView

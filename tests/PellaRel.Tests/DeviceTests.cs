@@ -218,7 +218,8 @@ namespace PellaRel.Tests
 			Assert.Null(entry.Control.Background);
 			var picker = (NoBorderPickerRenderer)phone.Phone.Activity.RendererOf(profile.FindByName<Picker>("PickerGender"));
 			Assert.Null(picker.Control.Background);
-			Assert.Equal("Gender", picker.Control.Text);
+			Assert.Equal("Gender", picker.Control.Hint);
+			Assert.Null(picker.Control.Text);
 
 			var option = new Category { Name = "ACCIDENT" };
 			var options = phone.OnMain(() => new FilterOptionsPage(new List<Checkable> { option }));

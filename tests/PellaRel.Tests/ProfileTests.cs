@@ -65,11 +65,15 @@ namespace PellaRel.Tests
 			phone.SignIn();
 			phone.ServerJson("/users", "{\"realname\":\"Max\",\"gender\":\"m\",\"birthday\":\"1985-12-24\",\"car\":\"Opel Corsa\"}");
 
+			// The profile is stored before the page opens, so the picker shows it at once.
+			phone.OnMain(() => DependencyService.Get<IUserManager>().SyncAsync());
+			phone.WaitFor(() => MySettings.Current.UserProfile.Realname == "Max", "the stored profile");
+
 			var page = phone.OpenProfileUpdate();
-			phone.WaitFor(() => page.FindByName<Entry>("EntryRealname").Text == "Max", "the loaded profile");
-			Assert.Equal(ShortDate(new DateTime(1985, 12, 24)), page.FindByName<Entry>("EntryBirthday").Text);
 			var gender = (Droid.NoBorderPickerRenderer)phone.OnMain(() => phone.Phone.Activity.RendererOf(page.FindByName<Picker>("PickerGender")));
 			Assert.Equal("Male", gender.Control.Text);
+			phone.WaitFor(() => page.FindByName<Entry>("EntryRealname").Text == "Max", "the loaded profile");
+			Assert.Equal(ShortDate(new DateTime(1985, 12, 24)), page.FindByName<Entry>("EntryBirthday").Text);
 
 			phone.Type(page.FindByName<Entry>("EntryCar"), "Škoda Octavia");
 			// Done waits until the profile has loaded.
