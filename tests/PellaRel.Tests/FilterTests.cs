@@ -61,13 +61,24 @@ namespace PellaRel.Tests
 			var highways = OpenOptions(page, "FilterHighwaysCellView");
 			var offered = phone.OnMain(() => PhoneFixture.Descendants(highways).OfType<CheckmarkCellView>().Select(c => c.Text).ToList());
 			Assert.Equal(new[] { "A1", "A6", "A8", "A62", "A620", "A623" }.OrderBy(n => n), offered.OrderBy(n => n));
+			phone.Tap(phone.Find<TextCell>(highways, c => c.Text == "Deselect all"));
+			phone.Tap(Option(highways, "A620"));
 			Done(highways);
+			phone.WaitForPage<FilterPage>();
+			var roads = OpenOptions(page, "FilterRoadsCellView");
+			phone.Tap(phone.Find<TextCell>(roads, c => c.Text == "Deselect all"));
+			phone.Tap(Option(roads, "B41"));
+			Done(roads);
 			phone.WaitForPage<FilterPage>();
 
 			Back();
-			phone.WaitFor(() => MySettings.Current.CurrentFilter == "SL|All|All|All", "the saved filter");
-			var saved = phone.OnMain(() => DependencyService.Get<IStoreManager>().FilterStore.GetItemAsync("SL|All|All|All").Result);
+			phone.WaitFor(() => MySettings.Current.CurrentFilter == "SL|A620|B41|All", "the saved filter");
+			var saved = phone.OnMain(() => DependencyService.Get<IStoreManager>().FilterStore.GetItemAsync("SL|A620|B41|All").Result);
 			Assert.NotNull(saved);
+			// A street of either list passes, in the app as on the server.
+			var vm = (IncidentsViewModel)phone.OpenIncidents().BindingContext;
+			var streets = phone.WaitFor(() => vm.IncidentsSorted.Count > 0 ? vm.IncidentsSorted.Select(i => i.StreetString).ToList() : null, "the narrowed incidents");
+			Assert.Equal(new[] { "A620", "B41" }, streets.OrderBy(n => n));
 		}
 
 		[Fact]

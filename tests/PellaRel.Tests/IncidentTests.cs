@@ -143,10 +143,6 @@ namespace PellaRel.Tests
 			filter.Categories.Add(new Category { Name = "ACCIDENT" });
 
 			Assert.Equal(new[] { incidents[0] }, incidents.ToList().FilterBy(filter));
-			// With motorways and roads both restricted, a street in either list passes.
-			filter.SelectedRoads = "B41";
-			filter.Roads.Add(new Road { Name = "B41" });
-			Assert.Equal(new[] { incidents[0], incidents[1] }, incidents.ToList().FilterBy(filter));
 			var all = new Filter { SelectedStates = "All", SelectedHighways = "All", SelectedRoads = "All", SelectedCategories = "All" };
 			Assert.Equal(incidents, incidents.ToList().FilterBy(all));
 		}
