@@ -133,13 +133,18 @@ namespace PellaRel.Tests
 			var theirs = Guid.NewGuid().ToString();
 			phone.ServerJson("/filters", $"{{\"id\":\"{theirs}\",\"states\":\"SN\",\"highways\":\"All\",\"roads\":\"All\",\"categories\":\"All\",\"notifications_enabled\":true,\"is_deleted\":false}}");
 
-			void RegularSync(Func<bool> synced, string what)
+			void RegularSync(Func<bool> synced, string what, Action change = null)
 			{
-				// A sync still running stamps LastSync when it ends and so may hold this one back;
-				// then the user leaves and comes back once more.
+				// A sync still running stamps LastSync when it ends and so may hold this one back, or
+				// writes back what it read before the change; then the user changes it again if need
+				// be, leaves and comes back once more.
 				for (var tries = 1; ; tries++)
 				{
-					phone.OnMain(() => MySettings.Current.LastSync = DateTime.UtcNow.AddMinutes(-10));
+					phone.OnMain(() =>
+					{
+						change?.Invoke();
+						MySettings.Current.LastSync = DateTime.UtcNow.AddMinutes(-10);
+					});
 					phone.Phone.Pause();
 					phone.Phone.Resume();
 					try { phone.WaitFor(synced, what, 5); return; }
@@ -150,8 +155,12 @@ namespace PellaRel.Tests
 			RegularSync(() => phone.Server("GET", "/filters")["data"].Any(f => f["states"].ToString() == "NW"), "the pushed favourite");
 			phone.WaitFor(() => Stored("SN|All|All|All")?.IsFavorite == true, "the pulled favourite");
 
-			phone.OnMain(() => App.FavoriteService.ToggleFavorite(Stored(mine.Name)).Wait());
-			RegularSync(() => phone.Server("GET", "/filters")["data"].All(f => f["states"].ToString() != "NW"), "the deleted favourite");
+			RegularSync(() => phone.Server("GET", "/filters")["data"].All(f => f["states"].ToString() != "NW"), "the deleted favourite", () =>
+			{
+				var filter = Store.GetItemAsync(mine.Name).Result;
+				if (filter.IsFavorite)
+					App.FavoriteService.ToggleFavorite(filter).Wait();
+			});
 		}
 	
 
