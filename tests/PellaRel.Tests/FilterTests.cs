@@ -37,6 +37,8 @@ namespace PellaRel.Tests
 		CheckmarkCellView Option(FilterOptionsPage page, string name) =>
 			phone.Find<CheckmarkCellView>(page, c => c.Text == name);
 
+		void DeselectAll(FilterOptionsPage page) => phone.Tap(phone.Find<TextCell>(page, c => c.Text == "Deselect all"));
+
 		void Done(FilterOptionsPage page) => phone.Tap(phone.OnMain(() => page.ToolbarItems.First()));
 
 		void Back() => phone.OnMain(() => phone.Top().Navigation.PopAsync());
@@ -51,7 +53,7 @@ namespace PellaRel.Tests
 			phone.OnMain(() => Application.Current.MainPage.Navigation.PopModalAsync());
 			phone.WaitForPage<FilterOptionsPage>();
 			Assert.Equal(16, phone.OnMain(() => PhoneFixture.Descendants(states).OfType<CheckmarkCellView>().Count()));
-			phone.Tap(phone.Find<TextCell>(states, c => c.Text == "Deselect all"));
+			DeselectAll(states);
 			Assert.All(phone.OnMain(() => PhoneFixture.Descendants(states).OfType<CheckmarkCellView>().ToList()), c => Assert.False(c.IsChecked));
 			phone.Tap(Option(states, "Saarland"));
 			Done(states);
@@ -61,12 +63,12 @@ namespace PellaRel.Tests
 			var highways = OpenOptions(page, "FilterHighwaysCellView");
 			var offered = phone.OnMain(() => PhoneFixture.Descendants(highways).OfType<CheckmarkCellView>().Select(c => c.Text).ToList());
 			Assert.Equal(new[] { "A1", "A6", "A8", "A62", "A620", "A623" }.OrderBy(n => n), offered.OrderBy(n => n));
-			phone.Tap(phone.Find<TextCell>(highways, c => c.Text == "Deselect all"));
+			DeselectAll(highways);
 			phone.Tap(Option(highways, "A620"));
 			Done(highways);
 			phone.WaitForPage<FilterPage>();
 			var roads = OpenOptions(page, "FilterRoadsCellView");
-			phone.Tap(phone.Find<TextCell>(roads, c => c.Text == "Deselect all"));
+			DeselectAll(roads);
 			phone.Tap(Option(roads, "B41"));
 			Done(roads);
 			phone.WaitForPage<FilterPage>();
@@ -85,7 +87,7 @@ namespace PellaRel.Tests
 		public void MoreThanFiveOrNoOptionsAreRefused()
 		{
 			var states = OpenOptions(phone.OpenFilter(), "FilterStatesCellView");
-			phone.Tap(phone.Find<TextCell>(states, c => c.Text == "Deselect all"));
+			DeselectAll(states);
 			Done(states);
 			phone.Answer("Invalid selection", "OK");
 
@@ -107,7 +109,7 @@ namespace PellaRel.Tests
 			var categories = OpenOptions(page, "FilterCategoriesCellView");
 			// Every category shows its translated name, none its raw upper-case one.
 			Assert.DoesNotContain(phone.OnMain(() => PhoneFixture.Descendants(categories).OfType<CheckmarkCellView>().Select(c => c.Text).ToList()), text => text == text.ToUpperInvariant());
-			phone.Tap(phone.Find<TextCell>(categories, c => c.Text == "Deselect all"));
+			DeselectAll(categories);
 			phone.OnMain(() => phone.Top().Navigation.PopAsync());
 			phone.WaitForPage<FilterPage>();
 
