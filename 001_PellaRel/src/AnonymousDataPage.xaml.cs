@@ -32,7 +32,7 @@ namespace PellaRel
       vm.Settings.OptOutAnalytics = !analyticsEnabled;
 
       DependencyService.Get <IHockeyAppMetrics> ().OptOut (!analyticsEnabled);
-      DependencyService.Get <IFirebaseAnalytics> ().OptOut (analyticsEnabled);
+      DependencyService.Get <IFirebaseAnalytics> ().OptOut (!analyticsEnabled);
     }
 
 

@@ -17,7 +17,7 @@ namespace PellaRel.Droid
     {
         private static bool Disabled;
 
-        public bool shouldAutoUploadCrashes()
+        public override bool ShouldAutoUploadCrashes()
         {
             return !Disabled;
         }

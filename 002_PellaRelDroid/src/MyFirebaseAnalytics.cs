@@ -30,7 +30,7 @@ namespace PellaRel.Droid
 
         public void OptOut(bool optout = true)
         {
-            Analytics.SetAnalyticsCollectionEnabled(optout);
+            Analytics.SetAnalyticsCollectionEnabled(!optout);
         }
     }
 }

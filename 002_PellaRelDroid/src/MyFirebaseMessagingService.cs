@@ -16,8 +16,8 @@ namespace PellaRel.Droid
             var dat = message.Data;
             var not = message.GetNotification();
 
-            var title = not.Title;
-            var body = not.Body;
+            var title = not?.Title;
+            var body = not?.Body;
 
             var intent = new Intent(this, typeof(MainActivity));
 
@@ -28,7 +28,8 @@ namespace PellaRel.Droid
                 intent.PutExtra(key, dat[key]);
             }
 
-            var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot);
+            var id = MySettings.GetUniqueNotificationId();
+            var pendingIntent = PendingIntent.GetActivity(this, id, intent, PendingIntentFlags.OneShot);
 
             var notificationBuilder = new NotificationCompat.Builder(this)
                 .SetSmallIcon(Resource.Drawable.notify)
@@ -43,7 +44,7 @@ namespace PellaRel.Droid
             }
 
             var notificationManager = NotificationManager.FromContext(this);
-            notificationManager.Notify(MySettings.GetUniqueNotificationId(), notificationBuilder.Build());
+            notificationManager.Notify(id, notificationBuilder.Build());
         }
     }
 }

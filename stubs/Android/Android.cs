@@ -153,9 +153,20 @@ namespace Android.App
 	{
 		public Intent Intent { get; private set; }
 
+		static readonly Dictionary<(int, Type), PendingIntent> made = new Dictionary<(int, Type), PendingIntent>();
+
+		/// <summary>
+		/// As on Android, a request code already used for the same activity gives back the pending
+		/// intent made first, with its extras, unless UpdateCurrent is asked for.
+		/// </summary>
 		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
 		{
-			return new PendingIntent { Intent = intent };
+			lock (made)
+			{
+				if (!made.TryGetValue((requestCode, intent.Type), out var pending) || flags.HasFlag(PendingIntentFlags.UpdateCurrent))
+					made[(requestCode, intent.Type)] = pending = new PendingIntent { Intent = intent };
+				return pending;
+			}
 		}
 	}
 

@@ -154,7 +154,8 @@ namespace Firebase.Messaging
 		public RemoteMessage(IDictionary<string, string> data, string title, string body)
 		{
 			Data = data;
-			notification = new Notification { Title = title, Body = body };
+			// A data-only message has no notification, as on Android.
+			notification = title == null && body == null ? null : new Notification { Title = title, Body = body };
 		}
 
 		readonly Notification notification;
@@ -285,6 +286,7 @@ namespace HockeyApp.Android
 {
 	public class CrashManagerListener : Java.Lang.Object
 	{
+		public virtual bool ShouldAutoUploadCrashes() => false;
 	}
 
 	public static class CrashManager

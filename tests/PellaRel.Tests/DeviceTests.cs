@@ -100,8 +100,13 @@ namespace PellaRel.Tests
 
 			phone.OnMain(() => switches[1].On = false);
 			Assert.True(MySettings.Current.OptOutCrashes);
-			Assert.False(new MyCrashManagerListener().shouldAutoUploadCrashes());
+			Assert.False(HockeyApp.Android.CrashManager.Listener.ShouldAutoUploadCrashes());
 			phone.OnMain(() => switches[1].On = true);
+			Assert.True(HockeyApp.Android.CrashManager.Listener.ShouldAutoUploadCrashes());
+
+			// The default opt-out stops the collection.
+			phone.OnMain(() => DependencyService.Get<IFirebaseAnalytics>().OptOut());
+			Assert.False(FirebaseAnalytics.GetInstance(null).CollectionEnabled);
 		}
 
 		[Fact]
@@ -113,9 +118,14 @@ namespace PellaRel.Tests
 
 			phone.Phone.ReceivePush(message);
 			phone.Phone.ReceivePush(message);
+			// Another filter's message, and one with data only.
+			phone.Phone.ReceivePush(new RemoteMessage(new Dictionary<string, string> { ["filter"] = "BY|All|All|All" }, "Jam on the A9", "3 km"));
+			phone.Phone.ReceivePush(new RemoteMessage(new Dictionary<string, string> { ["filter"] = "HE|All|All|All" }, null, null));
 
 			var posted = manager.Posted.Skip(before).ToList();
-			Assert.Equal(2, posted.Count);
+			Assert.Equal(4, posted.Count);
+			Assert.Equal("BY|All|All|All", posted[2].Value.ContentIntent.Intent.Extras["filter"]);
+			Assert.Null(posted[3].Value.Title);
 			Assert.NotEqual(posted[0].Key, posted[1].Key);
 			Assert.Equal("Jam on the A1", posted[0].Value.Title);
 			Assert.Equal("12 km between Trier and Saarbrücken", posted[0].Value.Text);
