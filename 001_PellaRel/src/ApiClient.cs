@@ -87,13 +87,17 @@ namespace PellaRel
 		{
 			// Remember, we got one retry. :)
 			var retry = false;
+			// A sent body may be disposed, so each try sends a copy of it.
+			var bytes = body == null ? null : await body.ReadAsByteArrayAsync();
 
 			do
 			{
 				var request = new HttpRequestMessage(method, new Uri(BaseAddress, uri));
 				if (body != null)
 				{
-					request.Content = body;
+					request.Content = new ByteArrayContent(bytes);
+					foreach (var header in body.Headers)
+						request.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
 				}
 
 				// Add authoriztion header

@@ -112,7 +112,7 @@ namespace PellaRel
 			// Every name subscribed in OnResume is removed here, including the typed dialog
 			// handlers, so the next OnResume can subscribe without duplicates.
 			MessagingService.Current.Unsubscribe("regular_sync");
-			MessagingService.Current.Unsubscribe("navigate_consent");
+			MessagingService.Current.Unsubscribe<string>("navigate_consent");
 			MessagingService.Current.Unsubscribe("navigate_login");
 			MessagingService.Current.Unsubscribe("navigate_profile");
 			MessagingService.Current.Unsubscribe("navigate_walkthrough");

@@ -24,9 +24,9 @@ namespace PellaRel
         {
             if (initialized)
                 return;
-            await base.Init();
-
             initialized = true;
+
+            await base.Init();
 
             if (fixedList == null)
             {

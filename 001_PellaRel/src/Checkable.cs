@@ -26,12 +26,12 @@ namespace PellaRel
 
         public override bool Equals(object obj)
         {
-            return (obj as Checkable).Name == Name;
+            return obj is Checkable other && other.Name == Name;
         }
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Name?.GetHashCode() ?? 0;
         }
 
         public override string ToString()

@@ -21,19 +21,22 @@ namespace PellaRel
 		{
 			base.OnBindingContextChanged();
 
+			if (checkable != null)
+				checkable.PropertyChanged -= CheckablePropertyChanged;
 			checkable = BindingContext as Checkable;
 			if (checkable != null)
 			{
-				checkable.PropertyChanged += (sender, e) =>
-				{
-					if (e.PropertyName == "IsChecked")
-						IsChecked = checkable.IsChecked;
-
-				};
+				checkable.PropertyChanged += CheckablePropertyChanged;
 
 				Text = checkable.DisplayName;
 				IsChecked = checkable.IsChecked;
 			}
+		}
+
+		void CheckablePropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+		{
+			if (e.PropertyName == "IsChecked")
+				IsChecked = checkable.IsChecked;
 		}
 
 		protected override void OnPropertyChanged(string propertyName = null)

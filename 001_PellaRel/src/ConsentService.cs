@@ -17,7 +17,7 @@ namespace PellaRel
 {
   public class ConsentService : IConsentService
   {
-    async void HandleConsentsResponse (HttpResponseMessage response)
+    async Task HandleConsentsResponse (HttpResponseMessage response)
     {
       if (response.IsSuccessStatusCode) {
         var json   = await response.Content.ReadAsStringAsync ();
@@ -37,7 +37,7 @@ namespace PellaRel
       try {
         var response = await Api.Client.GetAuthorizedAsync ("/users/consents");
 
-        HandleConsentsResponse (response);
+        await HandleConsentsResponse (response);
       }
       catch (NotAuthorizedException ex) {
         App.Logger.TrackException (ex);
@@ -57,7 +57,7 @@ namespace PellaRel
         });
         var response = await Api.Client.PostAuthorizedAsync ("/users/consents", content);
 
-        HandleConsentsResponse (response);
+        await HandleConsentsResponse (response);
       }
       catch (NotAuthorizedException ex) {
         App.Logger.TrackException (ex);

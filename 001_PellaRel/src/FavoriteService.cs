@@ -1,8 +1,9 @@
 /*
  * Toggles the favourite or notification flag of a filter and saves it. A user who is not logged in
  * is sent to login instead, and the filter is kept. When the IsLoggedIn setting later becomes
- * true, the kept filter is passed to ToggleFavorite.
+ * true, the kept filter is passed to the toggle that was asked for.
  */
+using System;
 using System.Threading.Tasks;
 using FormsToolkit;
 using Xamarin.Forms;
@@ -16,6 +17,7 @@ namespace PellaRel
         /// so the replay runs once.
         /// </summary>
         Filter queuedFilter;
+        Func<Filter, Task<bool>> queuedToggle;
 
         protected IStoreManager StoreManager { get; } = DependencyService.Get<IStoreManager>();
 
@@ -28,7 +30,7 @@ namespace PellaRel
                     return;
                 if (queuedFilter == null)
                     return;
-                await ToggleFavorite(queuedFilter);
+                await queuedToggle(queuedFilter);
             };
         }
 
@@ -39,6 +41,7 @@ namespace PellaRel
                 // the login navigation.
                 MessagingService.Current.SendMessage("navigate_login");
                 queuedFilter = filter;
+                queuedToggle = ToggleFavorite;
                 return false;
             }
 
@@ -57,6 +60,7 @@ namespace PellaRel
             if (!MySettings.Current.IsLoggedIn) {
                 MessagingService.Current.SendMessage("navigate_login");
                 queuedFilter = filter;
+                queuedToggle = ToggleNotifications;
                 return false;
             }
 

@@ -71,7 +71,7 @@ namespace PellaRel
 			// After the 400 ms fade ends, the banner is also hidden so it no longer takes space.
 			await GridNoInternetConnection.FadeTo(0, 400).ContinueWith((arg) =>
 			{
-				GridNoInternetConnection.IsVisible = false;
+				Device.BeginInvokeOnMainThread(() => GridNoInternetConnection.IsVisible = false);
 			});
 		}
 

@@ -127,12 +127,12 @@ namespace PellaRel
 
         public override bool Equals(object obj)
         {
-            return (obj as Filter).Name == Name;
+            return obj is Filter other && other.Name == Name;
         }
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Name.GetHashCode();
         }
     }
 }

@@ -145,6 +145,7 @@ namespace PellaRel
 			} catch (System.Exception ex) {
 
 				App.Logger.TrackException (ex);
+				return false;
 
 			} finally {
 				IsBusy = false;

@@ -54,7 +54,7 @@ namespace PellaRel
 		{
 			await GridNoInternetConnection.FadeTo(0, 400).ContinueWith(arg =>
 			{
-				GridNoInternetConnection.IsVisible = false;
+				Device.BeginInvokeOnMainThread(() => GridNoInternetConnection.IsVisible = false);
 			});
 		}
 
@@ -70,6 +70,7 @@ namespace PellaRel
 
 			var pos = new Position(incident.Latitude, incident.Longitude);
 
+			MapIncident.Pins.Clear();
 			MapIncident.Pins.Add(new Pin
 			{
 				Type = PinType.Place,

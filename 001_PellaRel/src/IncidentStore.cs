@@ -125,7 +125,7 @@ namespace PellaRel
 
 				// map Name to Object for all incidents
 				var newList = await MapIncidentsAsync(list.ToList());
-				items.AddRange(list);
+				items.AddRange(newList);
 
 				return newList;
 			}

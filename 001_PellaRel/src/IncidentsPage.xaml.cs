@@ -92,7 +92,7 @@ namespace PellaRel
 		{
 			await GridNoInternetConnection.FadeTo(0, 400).ContinueWith(arg =>
 			{
-				GridNoInternetConnection.IsVisible = false;
+				Device.BeginInvokeOnMainThread(() => GridNoInternetConnection.IsVisible = false);
 			});
 		}
 
@@ -101,7 +101,7 @@ namespace PellaRel
 			await GridPrivacyHint.FadeTo(0, 400).ContinueWith(arg =>
 			{
 				MySettings.Current.SeenPrivacyHint = true;
-				GridPrivacyHint.IsVisible = false;
+				Device.BeginInvokeOnMainThread(() => GridPrivacyHint.IsVisible = false);
 			});
 		}
 
@@ -113,7 +113,7 @@ namespace PellaRel
 			{
 				MySettings.Current.SeenPrivacyHint = true;
 
-				GridPrivacyHint.FadeTo(1, 250);
+				Device.BeginInvokeOnMainThread(() => GridPrivacyHint.FadeTo(1, 250));
 			});
 		}
 
@@ -123,7 +123,7 @@ namespace PellaRel
 
 			await vm.AskedForFavorite().ContinueWith(arg =>
 			{
-				GridAskForFavorite.FadeTo(1, 250);
+				Device.BeginInvokeOnMainThread(() => GridAskForFavorite.FadeTo(1, 250));
 			});
 		}
 
@@ -133,7 +133,7 @@ namespace PellaRel
 
 			await vm.AskedForFavorite(true).ContinueWith(arg =>
 			{
-				GridAskForFavorite.FadeTo(1, 250);
+				Device.BeginInvokeOnMainThread(() => GridAskForFavorite.FadeTo(1, 250));
 			});
 		}
 	}

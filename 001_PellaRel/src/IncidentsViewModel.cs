@@ -169,6 +169,7 @@ namespace PellaRel
 			catch (HttpRequestException e)
 			{
 				IsConnected = false;
+				NextRefresh = DateTime.UtcNow;
 				App.Logger.TrackException(e);
 			}
 			catch (Exception e)

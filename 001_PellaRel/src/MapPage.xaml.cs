@@ -52,7 +52,7 @@ namespace PellaRel
 			await GridNoInternetConnection.FadeTo(0, 400)
 				.ContinueWith(arg =>
 				{
-					GridNoInternetConnection.IsVisible = false;
+					Device.BeginInvokeOnMainThread(() => GridNoInternetConnection.IsVisible = false);
 				});
 		}
 

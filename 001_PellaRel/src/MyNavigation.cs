@@ -15,16 +15,28 @@ namespace PellaRel
 		{
 			if (navigating) return;
 			navigating = true;
-			await navigation.PushAsync(page, animate);
-			navigating = false;
+			try
+			{
+				await navigation.PushAsync(page, animate);
+			}
+			finally
+			{
+				navigating = false;
+			}
 		}
 
 		public async static Task PushModalAsync(INavigation navigation, Page page, bool animate = true)
 		{
 			if (navigating) return;
 			navigating = true;
-			await navigation.PushModalAsync(page, animate);
-			navigating = false;
+			try
+			{
+				await navigation.PushModalAsync(page, animate);
+			}
+			finally
+			{
+				navigating = false;
+			}
 		}
 	}
 }

@@ -123,7 +123,7 @@ namespace PellaRel
 			MySettings.Current.LastSync = DateTime.UtcNow;
 
 			var results = await Task.WhenAll(tasks);
-			return results.Any(x => !x);
+			return results.All(x => x);
 		}
 	}
 }

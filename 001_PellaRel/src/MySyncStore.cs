@@ -89,7 +89,7 @@ namespace PellaRel
 			// avoid double entries for same id
 			if (items.Exists(obj => obj.Id == item.Id))
 			{
-				return base.UpdateAsync(items.Find(obj => obj.Id == item.Id));
+				return base.UpdateAsync(item);
 			}
 
 			return base.InsertAsync(item);

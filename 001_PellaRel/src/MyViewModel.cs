@@ -65,6 +65,7 @@ namespace PellaRel
 		public static void Init()
 		{
 			if (initialized) return;
+			initialized = true;
 
 			DependencyService.Register<IStore<Category>, CategoryStore>();
 			DependencyService.Register<IStore<Filter>, FilterStore>();

@@ -23,7 +23,7 @@ namespace PellaRel
             
             double theta = lon1 - lon2;
             double dist = Math.Sin(Deg2Rad(lat1)) * Math.Sin(Deg2Rad(lat2)) + Math.Cos(Deg2Rad(lat1)) * Math.Cos(Deg2Rad(lat2)) * Math.Cos(Deg2Rad(theta));
-            dist = Math.Acos(dist);
+            dist = Math.Acos(Math.Min(dist, 1));
             dist = Rad2Deg(dist);
             dist = dist * 60 * 1.1515;
 			if (unit == 'K') {

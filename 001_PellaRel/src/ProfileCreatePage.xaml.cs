@@ -65,9 +65,8 @@ namespace PellaRel
             if (vm.IsBusy)
                 return;
 
-            await vm.SaveAsync();
-                
-            await this.Navigation.PopModalAsync();
+            if (await vm.SaveAsync())
+                await this.Navigation.PopModalAsync();
         }
 
         void EntryBirthday_Focused(object sender, FocusEventArgs e)
@@ -77,7 +76,7 @@ namespace PellaRel
 
         void EntryBirthday_Unfocused(object sender, FocusEventArgs e)
         {
-            if (this.EntryBirthday.Text == string.Empty)
+            if (string.IsNullOrEmpty(this.EntryBirthday.Text))
             {
                 this.EntryBirthday.Placeholder = Resx.Resources.ProfileBirthdayPlaceholderLabel;
             }
@@ -192,7 +191,7 @@ namespace PellaRel
                                 Device.BeginInvokeOnMainThread(() => 
                                     CircleImageAvatar.Source = arg.Result
                                 )
-                            );
+                            , TaskContinuationOptions.OnlyOnRanToCompletion);
                         }
                         else if (choice == Resx.Resources.PhotoUseLibraryLabel)
                         {
@@ -200,7 +199,7 @@ namespace PellaRel
                                 Device.BeginInvokeOnMainThread(() => 
                                     CircleImageAvatar.Source = arg.Result
                                 )
-                            );
+                            , TaskContinuationOptions.OnlyOnRanToCompletion);
                         }
                         else if (choice == Resx.Resources.RemoveLabel)
                         {
@@ -208,7 +207,7 @@ namespace PellaRel
                                 Device.BeginInvokeOnMainThread(() =>
                                     CircleImageAvatar.Source = arg.Result
                                 )
-                            );
+                            , TaskContinuationOptions.OnlyOnRanToCompletion);
                         }
                     }
                 }

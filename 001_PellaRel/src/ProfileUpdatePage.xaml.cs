@@ -2,10 +2,11 @@
  * Lets the user edit profile fields and the avatar photo, with a ProfileViewModel created in the
  * constructor as the binding context. Loading runs through the view model's LoadCommand each time
  * the page appears. The changedAvatar flag skips that reload exactly once after a photo choice.
- * The Done toolbar item saves and then pops the page. The tap handlers on the rows move focus to
- * their editors, so the whole row is tappable.
+ * The Done toolbar item saves and pops the page once the save succeeded. The tap handlers on the
+ * rows move focus to their editors, so the whole row is tappable.
  */
 using System;
+using System.Threading.Tasks;
 using Lang = PellaRel.Resx.Resources;
 using FormsToolkit;
 using Xamarin.Forms;
@@ -43,9 +44,9 @@ namespace PellaRel
           // started twice.
           if (vm.IsBusy) return;
 
-          await vm.SaveAsync();
-          // The page is left only after the save has finished.
-          await Navigation.PopAsync();
+          // The page is left only after the save has succeeded.
+          if (await vm.SaveAsync())
+            await Navigation.PopAsync();
         });
 
       // A keyboard created with no flags has no auto-capitalization, spellcheck or suggestions.
@@ -78,7 +79,7 @@ namespace PellaRel
       // After the 400 ms fade the grid is also hidden, so it leaves the layout instead of lying
       // there transparent.
       await GridNoInternetConnection.FadeTo (0.0, 400)
-                                    .ContinueWith (arg => GridNoInternetConnection.IsVisible = false);
+                                    .ContinueWith (arg => Device.BeginInvokeOnMainThread (() => GridNoInternetConnection.IsVisible = false));
     }
 
 
@@ -117,7 +118,7 @@ namespace PellaRel
     void EntryBirthday_Unfocused(object sender, FocusEventArgs e)
     {
       // The label placeholder comes back only when nothing was typed.
-      if (EntryBirthday.Text == String.Empty) {
+      if (String.IsNullOrEmpty (EntryBirthday.Text)) {
         EntryBirthday.Placeholder = Lang.ProfileBirthdayPlaceholderLabel;
       }
     }
@@ -144,21 +145,21 @@ namespace PellaRel
               Device.BeginInvokeOnMainThread (() => {
                 CircleImageAvatar.Source = arg.Result;
               });
-            });
+            }, TaskContinuationOptions.OnlyOnRanToCompletion);
           }
           else if (choice == Lang.PhotoUseLibraryLabel) {
             vm.PickPhotoAsync ().ContinueWith (arg => {
               Device.BeginInvokeOnMainThread (() => {
                 CircleImageAvatar.Source = arg.Result;
               });
-            });
+            }, TaskContinuationOptions.OnlyOnRanToCompletion);
           }
           else if (choice == Lang.RemoveLabel) {
             vm.RemovePhotoAsync ().ContinueWith (arg => {
               Device.BeginInvokeOnMainThread (() => {
                 CircleImageAvatar.Source = arg.Result;
               });
-            });
+            }, TaskContinuationOptions.OnlyOnRanToCompletion);
           }
         }
       });

@@ -77,6 +77,7 @@ namespace PellaRel
                 var payload = new StringContent(JsonConvert.SerializeObject(CurrentUser), Encoding.UTF8, "application/json");
 
                 var response = await Api.Client.PostAuthorizedAsync("/users", payload);
+                return response.IsSuccessStatusCode;
 
 			}
 			catch (Exception ex)
@@ -93,7 +94,7 @@ namespace PellaRel
 
         public List<string> FindCars(string searchText)
         {
-            var replacedText = Regex.Replace(searchText, @"\s+", "(.*)");
+            var replacedText = string.Join("(.*)", Regex.Split(searchText, @"\s+").Select(Regex.Escape));
             var results = _cars.Where(arg => Regex.IsMatch(arg.Searchable(), replacedText) || Regex.IsMatch(Regex.Replace(arg.Searchable(), @"\s+",""), replacedText)).OrderBy(arg => arg.ToLowerInvariant());
 
             return results.ToList();
@@ -159,12 +160,20 @@ namespace PellaRel
 
 		async void UploadPhotoAsync(MediaFile file)
 		{
-			var content = new MultipartFormDataContent();
+			try
+			{
+				using (var content = new MultipartFormDataContent())
+				{
+					var fileContent = new StreamContent(file.GetStream());
+					content.Add(fileContent, "avatar", "avatar");
 
-			var fileContent = new StreamContent(file.GetStream());
-			content.Add(fileContent, "avatar", "avatar");
-
-			var response = await Api.Client.PostAuthorizedAsync("/users/avatar", content);
+					var response = await Api.Client.PostAuthorizedAsync("/users/avatar", content);
+				}
+			}
+			catch (Exception ex)
+			{
+				App.Logger.TrackException(ex);
+			}
 		}
 	}
 }

@@ -76,7 +76,7 @@ namespace PellaRel
                             MessagingService.Current.Subscribe("permission_push", (IMessagingService arg1, bool arg2) => {
                                 App.Logger.TrackEvent("permission_granted", "push");
                                 CarouselViewWalkthrough.Position++;
-                                MessagingService.Current.Unsubscribe("permission_push");
+                                MessagingService.Current.Unsubscribe<bool>("permission_push");
                             });
                         }
                         else {
@@ -95,7 +95,7 @@ namespace PellaRel
                                             MessagingService.Current.Subscribe("permission_push", (IMessagingService arg1, bool arg2) => {
                                                 App.Logger.TrackEvent("permission_granted", "push");
                                                 CarouselViewWalkthrough.Position++;
-                                                MessagingService.Current.Unsubscribe("permission_push");
+                                                MessagingService.Current.Unsubscribe<bool>("permission_push");
                                             });
                                             CrossPermissions.Current.OpenAppSettings();
                                         }
@@ -125,7 +125,7 @@ namespace PellaRel
                             // the settings question instead of asking again.
                             MySettings.Current.LocationAttempted = true;
                             var result = await CrossPermissions.Current.RequestPermissionsAsync(Plugin.Permissions.Abstractions.Permission.Location);
-                            if (result.ContainsKey(Plugin.Permissions.Abstractions.Permission.Location)) {
+                            if (result.TryGetValue(Plugin.Permissions.Abstractions.Permission.Location, out var status) && status == Plugin.Permissions.Abstractions.PermissionStatus.Granted) {
                                 App.Logger.TrackEvent("permission_granted", "location");
                             }
                             // Moves on whatever the user answered.
@@ -146,7 +146,7 @@ namespace PellaRel
                                             MessagingService.Current.Subscribe("permission_location", (IMessagingService arg1, bool arg2) => {
                                                 App.Logger.TrackEvent("permission_granted", "location");
                                                 CarouselViewWalkthrough.Position++;
-                                                MessagingService.Current.Unsubscribe("permission_location");
+                                                MessagingService.Current.Unsubscribe<bool>("permission_location");
                                             });
                                             CrossPermissions.Current.OpenAppSettings();
                                         }

@@ -62,6 +62,29 @@ namespace PellaRel.Tests
 		}
 
 		[Fact]
+		public void InsertingAFilterWithAKnownIdStoresItsNewData()
+		{
+			var filter = Saved("SH,MV");
+			Assert.NotNull(Stored(filter.Name));
+			var changed = new Filter { Id = filter.Id, SelectedStates = "SH,MV,BB", SelectedHighways = "All", SelectedRoads = "All", SelectedCategories = "All" };
+			phone.OnMain(() => Store.InsertAsync(changed).Wait());
+
+			Assert.NotNull(Stored(changed.Name));
+			Assert.Null(Stored(filter.Name));
+		}
+
+		[Fact]
+		public void NotificationsSwitchedWhenSignedOutSwitchAfterSigningIn()
+		{
+			var filter = Saved("NI", favorite: true);
+			phone.OnMain(() => App.FavoriteService.ToggleNotifications(filter));
+			phone.SignIn(login: phone.WaitForPage<LoginPage>());
+
+			phone.WaitFor(() => !Stored(filter.Name).NotificationsEnabled, "the switched notifications");
+			Assert.True(Stored(filter.Name).IsFavorite);
+		}
+
+		[Fact]
 		public void TheHeartTogglesAFavouriteAfterSigningIn()
 		{
 			var filter = Saved("HE");

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Position = GeoJSON.Net.Geometry.Position;
 using Xamarin.Forms;
@@ -80,6 +81,26 @@ namespace PellaRel.Tests
 			// A page opened while offline shows it too.
 			var offline = phone.OpenDetail<IncidentsPage>(0);
 			phone.WaitFor(() => offline.FindByName<Grid>("GridNoInternetConnection").IsVisible, "the offline banner of a new page");
+
+			// Closing the banner hides it on the main thread.
+			var banner = offline.FindByName<Grid>("GridNoInternetConnection");
+			var onMain = true;
+			banner.PropertyChanged += (sender, e) => onMain &= e.PropertyName != "IsVisible" || phone.Phone.Loop.IsMainThread;
+			phone.Tap(phone.OnMain(() => banner.Children.OfType<Image>().First()));
+			phone.WaitFor(() => !banner.IsVisible, "the closed banner");
+			Assert.True(onMain);
+		}
+
+		[Fact]
+		public void AFailedPushLetsTheNextPushThrough()
+		{
+			var incidents = phone.OpenIncidents();
+			// The page is shown already, so pushing it again fails.
+			var push = phone.OnMain(() => MyNavigation.PushAsync(incidents.Navigation, incidents));
+			Assert.ThrowsAny<Exception>(() => push.GetAwaiter().GetResult());
+
+			phone.Tap(phone.OnMain(() => incidents.ToolbarItems.First()));
+			phone.WaitForPage<FilterPage>();
 		}
 
 		[Fact]
@@ -119,6 +140,7 @@ namespace PellaRel.Tests
 		}
 
 		[Theory]
+		[InlineData(0, "0m")]
 		[InlineData(0.4321, "433m")]
 		[InlineData(3.46, "3.5km")]
 		[InlineData(12.3, "13km")]
@@ -126,7 +148,7 @@ namespace PellaRel.Tests
 		{
 			// One degree of latitude is 60 nautical miles in DistanceTo's reckoning.
 			var degrees = km / (60 * 1.1515 * 1.609344);
-			Assert.Equal(text, new Position(49, 7).MetersAway(new Position(49 + degrees, 7)).Replace(',', '.'));
+			Assert.Equal(text, new Position(51.3, 7).MetersAway(new Position(51.3 + degrees, 7)).Replace(',', '.'));
 		}
 
 		[Fact]

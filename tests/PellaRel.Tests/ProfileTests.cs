@@ -33,6 +33,8 @@ namespace PellaRel.Tests
 			phone.OnMain(() => page.FindByName<Picker>("PickerGender").SelectedIndex = 1);
 			phone.Type(page.FindByName<Entry>("EntryBirthday"), ShortDate(new DateTime(1990, 2, 1)));
 
+			// A bracket is looked for as typed.
+			phone.Type(page.FindByName<Entry>("EntryCar"), "golf (");
 			// Two typed characters suggest at most five cars, the matched word in bold.
 			phone.Type(page.FindByName<Entry>("EntryCar"), "vw");
 			var suggestions = phone.OnMain(() => page.FindByName<StackLayout>("StackLayoutSuggestions").Children.Cast<Label>().ToList());
@@ -81,6 +83,21 @@ namespace PellaRel.Tests
 			phone.Tap(phone.OnMain(() => page.ToolbarItems.First()));
 			phone.WaitFor(() => !(phone.Top() is ProfileUpdatePage), "the saved profile");
 			Assert.Equal("Škoda Octavia", phone.Server("GET", "/users")["data"]["car"].ToString());
+		}
+
+		[Fact]
+		public void AFailedProfileSaveKeepsThePageOpen()
+		{
+			phone.SignIn();
+			var page = phone.OpenProfileUpdate();
+			phone.WaitFor(() => !((ProfileViewModel)page.BindingContext).IsBusy, "the loaded profile");
+			phone.OnMain(() => MySettings.Current.AuthenticationToken = "not.issued.here");
+
+			phone.Tap(phone.OnMain(() => page.ToolbarItems.First()));
+			phone.Answer("Sign-in required", "Later");
+			phone.WaitFor(() => !((ProfileViewModel)page.BindingContext).IsBusy, "the failed save");
+			Thread.Sleep(500);
+			Assert.Same(page, phone.OnMain(phone.Top));
 		}
 
 		[Fact]
