@@ -71,15 +71,19 @@ namespace PellaRel.Tests
 			phone.OnMain(() => DependencyService.Get<IUserManager>().SyncAsync());
 			phone.WaitFor(() => MySettings.Current.UserProfile.Realname == "Max", "the stored profile");
 
+			// The page syncs the profile again as it opens; the user types once that has landed.
+			var synced = 0;
+			System.ComponentModel.PropertyChangedEventHandler profileSynced = (sender, e) => synced += e.PropertyName == "UserProfile" ? 1 : 0;
+			phone.OnMain(() => MySettings.Current.PropertyChanged += profileSynced);
 			var page = phone.OpenProfileUpdate();
 			var gender = (Droid.NoBorderPickerRenderer)phone.OnMain(() => phone.Phone.Activity.RendererOf(page.FindByName<Picker>("PickerGender")));
 			Assert.Equal("Male", gender.Control.Text);
 			phone.WaitFor(() => page.FindByName<Entry>("EntryRealname").Text == "Max", "the loaded profile");
 			Assert.Equal(ShortDate(new DateTime(1985, 12, 24)), page.FindByName<Entry>("EntryBirthday").Text);
+			phone.WaitFor(() => synced > 0 && !((ProfileViewModel)page.BindingContext).IsBusy, "the loaded profile");
+			phone.OnMain(() => MySettings.Current.PropertyChanged -= profileSynced);
 
 			phone.Type(page.FindByName<Entry>("EntryCar"), "Škoda Octavia");
-			// Done waits until the profile has loaded.
-			phone.WaitFor(() => !((ProfileViewModel)page.BindingContext).IsBusy, "the loaded profile");
 			phone.Tap(phone.OnMain(() => page.ToolbarItems.First()));
 			phone.WaitFor(() => !(phone.Top() is ProfileUpdatePage), "the saved profile");
 			Assert.Equal("Škoda Octavia", phone.Server("GET", "/users")["data"]["car"].ToString());
@@ -98,6 +102,24 @@ namespace PellaRel.Tests
 			phone.WaitFor(() => !((ProfileViewModel)page.BindingContext).IsBusy, "the failed save");
 			Thread.Sleep(500);
 			Assert.Same(page, phone.OnMain(phone.Top));
+		}
+
+		[Fact]
+		public void APhotoChangeThatFailsIsOnlyLogged()
+		{
+			phone.SignIn();
+			phone.OpenProfileUpdate();
+			var errors = phone.OnMain(() => phone.Phone.Loop.Errors.Count);
+			phone.OnMain(() => MySettings.Current.AuthenticationToken = "not.issued.here");
+
+			foreach (var choice in new[] { "Take photo", "Remove" })
+			{
+				phone.Tap("Change photo");
+				phone.Answer("Profile photo", choice);
+				phone.Answer("Sign-in required", "Later");
+			}
+			Thread.Sleep(500);
+			Assert.Equal(errors, phone.OnMain(() => phone.Phone.Loop.Errors.Count));
 		}
 
 		[Fact]
