@@ -72,15 +72,15 @@ namespace PellaRel.Tests
 			phone.WaitFor(() => MySettings.Current.UserProfile.Realname == "Max", "the stored profile");
 
 			// The page syncs the profile again as it opens; the user types once that has landed.
-			var synced = 0;
-			System.ComponentModel.PropertyChangedEventHandler profileSynced = (sender, e) => synced += e.PropertyName == "UserProfile" ? 1 : 0;
+			var synced = false;
+			System.ComponentModel.PropertyChangedEventHandler profileSynced = (sender, e) => synced |= e.PropertyName == "UserProfile";
 			phone.OnMain(() => MySettings.Current.PropertyChanged += profileSynced);
 			var page = phone.OpenProfileUpdate();
 			var gender = (Droid.NoBorderPickerRenderer)phone.OnMain(() => phone.Phone.Activity.RendererOf(page.FindByName<Picker>("PickerGender")));
 			Assert.Equal("Male", gender.Control.Text);
 			phone.WaitFor(() => page.FindByName<Entry>("EntryRealname").Text == "Max", "the loaded profile");
 			Assert.Equal(ShortDate(new DateTime(1985, 12, 24)), page.FindByName<Entry>("EntryBirthday").Text);
-			phone.WaitFor(() => synced > 0 && !((ProfileViewModel)page.BindingContext).IsBusy, "the loaded profile");
+			phone.WaitFor(() => synced && !((ProfileViewModel)page.BindingContext).IsBusy, "the page's profile sync");
 			phone.OnMain(() => MySettings.Current.PropertyChanged -= profileSynced);
 
 			phone.Type(page.FindByName<Entry>("EntryCar"), "Škoda Octavia");
