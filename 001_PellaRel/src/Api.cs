@@ -35,7 +35,7 @@ namespace PellaRel
 		/// </summary>
 		/// <param name="baseUrl">Base URL for API.</param>
 		/// <param name="apiVersion">API version.</param>
-		public Api(string baseUrl, string apiVersion = "v1")
+		public Api(string baseUrl, string apiVersion = Keys.ApiVersion)
 		{
 			client = new ApiClient(baseUrl, apiVersion);
 			client.MaxResponseContentBufferSize = bufferSize;
@@ -46,7 +46,7 @@ namespace PellaRel
 		/// </summary>
 		/// <param name="baseUrl">Base URL for API.</param>
 		/// <param name="apiVersion">API version.</param>
-		public static Api Init(string baseUrl, string apiVersion = "v1")
+		public static Api Init(string baseUrl, string apiVersion = Keys.ApiVersion)
 		{
 			return new Api(baseUrl, apiVersion);
 		}

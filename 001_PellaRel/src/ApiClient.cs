@@ -21,7 +21,7 @@ namespace PellaRel
 		/// </summary>
 		/// <param name="baseUrl">API base URL.</param>
 		/// <param name="apiVersion">API version.</param>
-		public ApiClient(string baseUrl, string apiVersion = "v1")
+		public ApiClient(string baseUrl, string apiVersion = Keys.ApiVersion)
 		{
 			BaseAddress = new Uri(baseUrl);
 			DefaultRequestHeaders.Add("Accept", $"application/x.pellarel.{apiVersion}+json");

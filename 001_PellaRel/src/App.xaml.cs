@@ -63,13 +63,13 @@ namespace PellaRel
 			MySettings.Current.CurrentFilter = MySettings.Current.AppStartFilter;
 
 			// database
-			Database.Init("pellarel.db");
+			Database.Init(Keys.DatabaseName);
 
 			// prepare shared viewmodel; it registers the IAuthentication that ApiClient resolves
 			MyViewModel.Init();
 
 			// api; the setting PELLAREL_API_URL points it at another server
-			Api.Init(Environment.GetEnvironmentVariable("PELLAREL_API_URL") ?? "https://api.pellarel.example/", "v1");
+			Api.Init(Environment.GetEnvironmentVariable("PELLAREL_API_URL") ?? "https://api.pellarel.example/", Keys.ApiVersion);
 
 			// Only Android and iOS get a root page; elsewhere MainPage stays unset, and the
 			// navigation handlers then find no Navigation and return early.
@@ -277,9 +277,9 @@ namespace PellaRel
 				if (push.IsRegistered)
 					await push.RegisterDevice();
 				
-				// A LastSeenProfile below 1, such as 0, opens profile creation after the initial
-				// sync.
-				if (MySettings.LastSeenProfile < 1)
+				// A LastSeenProfile below the current profile version, such as 0, opens profile
+				// creation after the initial sync.
+				if (MySettings.LastSeenProfile < Constants.ProfileVersion)
 					MessagingService.Current.SendMessage("navigate_profile");
 			});
 
@@ -310,7 +310,7 @@ namespace PellaRel
 					    MySettings.Current.LastSync = DateTime.UtcNow;
 				});
 
-				if (MySettings.LastSeenProfile < 1)
+				if (MySettings.LastSeenProfile < Constants.ProfileVersion)
 					MessagingService.Current.SendMessage("navigate_profile");
 			});
 
@@ -321,8 +321,8 @@ namespace PellaRel
 
 			if (firstRun)
 			{
-				// Same threshold as for the profile: a value below 1 shows the walkthrough.
-				if (MySettings.LastSeenWalkthrough < 1)
+				// As for the profile: a value below the current walkthrough version shows it.
+				if (MySettings.LastSeenWalkthrough < Constants.WalkthroughVersion)
 				{
 					MessagingService.Current.SendMessage("navigate_walkthrough");
 				}

@@ -91,7 +91,7 @@ namespace PellaRel
                         }
                         // Sent after every completed choice, including cancel or an unmatched
                         // label, so favourite lists refresh.
-                        MessagingService.Current.SendMessage("reload_favorites");
+                        MessagingService.Current.SendMessage(Messages.ReloadFavorites);
                     }
                 }
             });

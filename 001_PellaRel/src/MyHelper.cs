@@ -41,7 +41,7 @@ namespace PellaRel
 
 		public static string BuildWebUrl(string uri)
 		{
-			return string.Format("https://www.trafficapp.example/" + "{0}?display=inapp&platform={1}&locale={2}", uri, CurrentPlatform, System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
+			return string.Format(Keys.BaseUrl + "{0}?display=inapp&platform={1}&locale={2}", uri, CurrentPlatform, System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
 		}
 	}
 }

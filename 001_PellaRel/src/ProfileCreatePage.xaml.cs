@@ -20,7 +20,7 @@ namespace PellaRel
         {
             InitializeComponent();
 
-            MySettings.LastSeenProfile = 1;
+            MySettings.LastSeenProfile = Constants.ProfileVersion;
 
             NavigationPage.SetHasNavigationBar(this, false);
 

@@ -17,7 +17,7 @@ namespace PellaRel
 
         public TranslateExtension()
 		{
-            if (Device.RuntimePlatform == "iOS" || Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.iOS || Device.RuntimePlatform == Device.Android)
             { 
                 ci = DependencyService.Get<ILocalize>().GetCurrentCultureInfo();
             }

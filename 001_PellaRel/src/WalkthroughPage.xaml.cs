@@ -28,7 +28,7 @@ namespace PellaRel
 
             // Records that the tour has been shown as soon as the page is built, even if it is
             // never finished.
-            MySettings.LastSeenWalkthrough = 1;
+            MySettings.LastSeenWalkthrough = Constants.WalkthroughVersion;
 
             NavigationPage.SetHasNavigationBar(this, false);
 
