@@ -20,8 +20,8 @@ namespace PellaRel
 
         async void ImageHeart_Tapped(object sender, EventArgs e)
         {
-            var f = BindingContext as Filter;
-            await App.FavoriteService.ToggleFavorite(f);
+            var filter = BindingContext as Filter;
+            await App.FavoriteService.ToggleFavorite(filter);
         }
     }
 

@@ -20,7 +20,7 @@ namespace PellaRel
 				Title = title;
 
 			BindingContext = vm = new FilterOptionsViewModel (options);
-			vm.AllOption.PropertyChanged += vmPropertyChanged;
+			vm.AllOption.PropertyChanged += AllOption_PropertyChanged;
 
 			ToolbarItemDone.Command = new Command (async () => {
 				if (vm.IsBusy)
@@ -58,7 +58,7 @@ namespace PellaRel
 			}
 		}
 
-		void vmPropertyChanged (object sender, PropertyChangedEventArgs e)
+		void AllOption_PropertyChanged (object sender, PropertyChangedEventArgs e)
 		{
 			UpdateToggleText ();
 		}
@@ -83,13 +83,13 @@ namespace PellaRel
 
 		private bool CheckOptions ()
 		{
-			int s = 0;
+			int checkedCount = 0;
 			if (!vm.AllOption.IsChecked) {
-				foreach (var o in vm.Options) {
-					if (o.IsChecked) {
-						s++;
+				foreach (var option in vm.Options) {
+					if (option.IsChecked) {
+						checkedCount++;
 					}
-					if (s > 5) {
+					if (checkedCount > 5) {
 						MessagingService.Current.SendMessage ("message", new MessagingServiceAlert {
 							Title = Resx.Resources.AlertFilterOptionsInvalidTitle,
 							Message = Resx.Resources.AlertFilterOptionsInvalidDescription,
@@ -99,7 +99,7 @@ namespace PellaRel
 					}
 				}
 
-				if (s == 0) {
+				if (checkedCount == 0) {
 
 					MessagingService.Current.SendMessage ("message", new MessagingServiceAlert {
 						Title = Resx.Resources.AlertFilterOptionsInvalidTitle,
@@ -112,7 +112,7 @@ namespace PellaRel
 			}
 
 			// only five roads
-			return s <= 5;
+			return checkedCount <= 5;
 		}
 	}
 }

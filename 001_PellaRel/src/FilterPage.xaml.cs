@@ -119,14 +119,14 @@ namespace PellaRel
 					}
 
 					if (vm.Filters.Count () > 1) {
-						var restCell = new TextCell {
+						var resetCell = new TextCell {
 							Text = Resx.Resources.FilterHistoryReset
 						};
-						restCell.Tapped += async (sender, e) => {
+						resetCell.Tapped += async (sender, e) => {
 							await vm.ResetFilterAsync ();
 							UpdatePage ();
 						};
-						TableSectionFilters.Add (restCell);
+						TableSectionFilters.Add (resetCell);
 					}
 				});
 			});

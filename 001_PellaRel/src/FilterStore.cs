@@ -175,8 +175,8 @@ namespace PellaRel
                 item.States = states;
                 if (!item.AllStates)
                 {
-                    var selecedStates = item.SelectedStates.Split(',');
-                    item.States = item.States.Where(arg => selecedStates.Contains(arg.ShortName)).ToList();
+                    var selectedStates = item.SelectedStates.Split(',');
+                    item.States = item.States.Where(arg => selectedStates.Contains(arg.ShortName)).ToList();
                 }
             }
 

@@ -255,8 +255,8 @@ namespace PellaRel
 		}
 
 		public async Task ResetFilterAsync () {
-			foreach (var f in Filters.Where (arg => !arg.IsFavorite)) {
-				await StoreManager.FilterStore.RemoveAsync (f);
+			foreach (var filter in Filters.Where (arg => !arg.IsFavorite)) {
+				await StoreManager.FilterStore.RemoveAsync (filter);
 			}
 		}
 	}

@@ -15,7 +15,7 @@ namespace PellaRel
 
 	public abstract class MySyncStore<T> : MyDatabaseStore<T> where T : MySyncModel, new()
 	{
-		int gcTreshold = 500;
+		int gcThreshold = 500;
 
 		public string SyncedRequest(string uri, DateTime requestedAt, Dictionary<string, string> parameters = null)
 		{
@@ -70,7 +70,7 @@ namespace PellaRel
 			await PushLatestAsync();
 			await PullLatestAsync();
 
-			if (Database.Connection.Table<LastSync>().Count() > gcTreshold)
+			if (Database.Connection.Table<LastSync>().Count() > gcThreshold)
 			{
 				Database.Connection.DeleteAll<LastSync>();
 			}

@@ -64,12 +64,12 @@ namespace PellaRel
             try {
                 // Unboxing works only for a boxed double. An int or a null throws, is caught and
                 // gives green.
-                var numer = (double)value;
+                var ratio = (double)value;
                 // Exactly 0 or at least 0.75 is green, 0.5 up to 0.75 is yellow, and everything
                 // else, negatives included, is red (0.3 gives red).
-                if (numer >= 0.75 || numer == 0)
+                if (ratio >= 0.75 || ratio == 0)
                     return "ic_smiley_green.png";
-                if (numer >= 0.5)
+                if (ratio >= 0.5)
                     return "ic_smiley_yellow.png";
                 return "ic_smiley_red.png";
             } catch (Exception) {

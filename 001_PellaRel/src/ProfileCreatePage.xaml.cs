@@ -101,15 +101,15 @@ namespace PellaRel
             if (newText.Length > 1)
             {
                 this.StackLayoutSuggestions.Children.Clear ();
-                var carsArray = vm.FindCars (newText);
+                var cars = vm.FindCars (newText);
 
-                if (carsArray.Count() > 0)
+                if (cars.Count() > 0)
                 {
                     this.ToggleSuggestions (true);
-                    for (var i = 0; i < Math.Min (carsArray.Count(), 5); i++)
+                    for (var i = 0; i < Math.Min (cars.Count(), 5); i++)
                     {
                         var label = new Label ();
-                        var car = carsArray [i];
+                        var car = cars [i];
 
                         var words = newText.Split (' ');
                         var carSearchable = car.Searchable();

@@ -123,11 +123,11 @@ namespace PellaRel
 
 			// The product comes from the binding context set in OnAppearing; a cell without one
 			// does nothing.
-			var productId = (sender as TextCell).BindingContext as InAppBillingProduct;
+			var product = (sender as TextCell).BindingContext as InAppBillingProduct;
 
-			if (productId == null) return;
+			if (product == null) return;
 
-			await vm.PurchaseProductAsync(productId);
+			await vm.PurchaseProductAsync(product);
 		}
 
 		async void UserCellSignedAs_Tapped(object sender, EventArgs e)

@@ -73,7 +73,7 @@ namespace PellaRel
                         if (!MySettings.Current.PushAttempted) {
                             App.Logger.TrackEvent("permission_request", "push");
                             DependencyService.Get<IPushNotifications>().Register();
-                            MessagingService.Current.Subscribe("permission_push", (IMessagingService arg1, bool arg2) => {
+                            MessagingService.Current.Subscribe("permission_push", (IMessagingService service, bool granted) => {
                                 App.Logger.TrackEvent("permission_granted", "push");
                                 CarouselViewWalkthrough.Position++;
                                 MessagingService.Current.Unsubscribe<bool>("permission_push");
@@ -92,7 +92,7 @@ namespace PellaRel
                                     Negative = Resx.Resources.PermissionMaybeLaterLabel,
                                     OnCompleted = (result) => {
                                         if (result) {
-                                            MessagingService.Current.Subscribe("permission_push", (IMessagingService arg1, bool arg2) => {
+                                            MessagingService.Current.Subscribe("permission_push", (IMessagingService service, bool granted) => {
                                                 App.Logger.TrackEvent("permission_granted", "push");
                                                 CarouselViewWalkthrough.Position++;
                                                 MessagingService.Current.Unsubscribe<bool>("permission_push");
@@ -143,7 +143,7 @@ namespace PellaRel
                                         if (result) {
                                             // Moves on only after the "permission_location"
                                             // message arrives, and unsubscribes so it fires once.
-                                            MessagingService.Current.Subscribe("permission_location", (IMessagingService arg1, bool arg2) => {
+                                            MessagingService.Current.Subscribe("permission_location", (IMessagingService service, bool granted) => {
                                                 App.Logger.TrackEvent("permission_granted", "location");
                                                 CarouselViewWalkthrough.Position++;
                                                 MessagingService.Current.Unsubscribe<bool>("permission_location");
