@@ -130,7 +130,7 @@ namespace PellaRel
                 {
                     return $"{Street.Name} {FormattedText}";
                 }
-                return $"{"ABC"} {FormattedText}";
+                return $"{Road.Default.Name} {FormattedText}";
             }
         }
     }

@@ -5,7 +5,6 @@ using System.Net.Http;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
 using System.Linq;
-using PellaRel;
 
 namespace PellaRel
 {

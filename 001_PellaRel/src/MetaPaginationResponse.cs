@@ -48,7 +48,7 @@ namespace PellaRel
 			{
 				if (links is JObject)
 				{
-					JObject result = links as dynamic;
+					JObject result = (JObject)links;
 				    if (result.Property("next") != null)
 				    {
 				        return true;
@@ -66,7 +66,7 @@ namespace PellaRel
 			{
 				if (links is JObject)
 				{
-					JObject result = links as dynamic;
+					JObject result = (JObject)links;
 					if (result.Property("previous") != null)
 					{
 						return true;

@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using Xamarin.Forms;
 using Plugin.Settings.Abstractions;
 using SQLite;
-using PellaRel;
 
 namespace PellaRel
 {

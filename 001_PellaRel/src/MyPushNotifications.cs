@@ -37,7 +37,7 @@ namespace PellaRel
       }
 
       // Returns false when nothing was sent to the server.
-      return await Task.FromResult (false);
+      return false;
     }
 
 
@@ -51,7 +51,7 @@ namespace PellaRel
         );
       }
 
-      return await Task.FromResult (false);
+      return false;
     }
   }
 }

@@ -59,7 +59,7 @@ namespace PellaRel
 
 			items.Add(item);
 
-			return await Task.FromResult(true);
+			return true;
 		}
 
 		public virtual async Task<bool> RemoveAsync(T item)
@@ -68,14 +68,14 @@ namespace PellaRel
 
 			items.Remove(item);
 
-			return await Task.FromResult(true);
+			return true;
 		}
 
 		public virtual async Task<bool> SyncAsync()
 		{
 			await Init().ConfigureAwait(false);
 
-			return await Task.FromResult(true);
+			return true;
 		}
 
 		public virtual async Task<bool> UpdateAsync(T item)
@@ -88,7 +88,7 @@ namespace PellaRel
 				items[i] = item;
 			}
 
-			return await Task.FromResult(true);
+			return true;
 		}
 	}
 }

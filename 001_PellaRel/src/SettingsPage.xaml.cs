@@ -148,9 +148,8 @@ namespace PellaRel
 
 		void TextCellWalkthrough_Tapped(object sender, EventArgs e)
 		{
-			var messages = MessagingService.Current;
 			// Navigation to the walkthrough is left to whatever subscribes to this message.
-			messages.SendMessage("navigate_walkthrough");
+			MessagingService.Current.SendMessage("navigate_walkthrough");
 		}
 
 		async void TextCellTemperatures_Tapped(object sender, EventArgs e)

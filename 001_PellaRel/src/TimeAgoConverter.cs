@@ -70,7 +70,7 @@ namespace PellaRel
 				else
 				{
 					timeAgo = TimeAgo.Days;
-					time = (int)(difference / (86400d));
+					time = (int)(difference / 86400d);
 				}
 
 				return Format(timeAgo, time);

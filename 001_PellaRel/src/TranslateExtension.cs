@@ -47,15 +47,13 @@ namespace PellaRel
                     FontAttributes fontAttributes = FontAttributes.None;
                     Color color = Color.FromHex("515A5F");
 
-                    Match m = null;
-                    m = Regex.Match(s, @"\[micro\](.+?)\[\/micro\]");
+                    Match m = Regex.Match(s, @"\[micro\](.+?)\[\/micro\]");
                     if (m.Success)
                     {
                         size = NamedSize.Micro;
                         s = m.Groups[1].Value;
                     }
 
-                    m = null;
                     m = Regex.Match(s, @"\[small\](.+?)\[\/small\]");
                     if (m.Success)
                     {
@@ -63,7 +61,6 @@ namespace PellaRel
                         s = m.Groups[1].Value;
                     }
 
-                    m = null;
                     m = Regex.Match(s, @"\[bold\](.+?)\[\/bold\]");
                     if (m.Success)
                     {
@@ -71,7 +68,6 @@ namespace PellaRel
                         fontAttributes = FontAttributes.Bold;
                     }
 
-                    m = null;
                     m = Regex.Match(s, @"\[color(.+?)\](.+?)\[\/color\]");
                     if (m.Success)
                     {
@@ -79,14 +75,11 @@ namespace PellaRel
                         s = m.Groups[2].Value;
                     }
 
-                    m = null;
                     m = Regex.Match(s, @"\[linebreak\]");
                     if (m.Success)
                     { 
                         s = Environment.NewLine;
                     }
-                         
-                    m = null;
 
                     formattedString.Spans.Add(new Span
                         {
