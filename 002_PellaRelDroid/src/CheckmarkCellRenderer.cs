@@ -66,7 +66,7 @@ namespace PellaRel.Droid
 
         private void UpdateText()
         {
-            _view.MainText = ((Xamarin.Forms.TextCell)(CheckmarkCellView)Cell).Text;
+            _view.MainText = ((CheckmarkCellView)Cell).Text;
         }
 
         private void UpdateCheckmark()

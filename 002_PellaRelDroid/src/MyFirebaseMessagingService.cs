@@ -13,19 +13,19 @@ namespace PellaRel.Droid
     {
         public override void OnMessageReceived(RemoteMessage message)
         {
-            var dat = message.Data;
-            var not = message.GetNotification();
+            var data = message.Data;
+            var notification = message.GetNotification();
 
-            var title = not?.Title;
-            var body = not?.Body;
+            var title = notification?.Title;
+            var body = notification?.Body;
 
             var intent = new Intent(this, typeof(MainActivity));
 
             intent.AddFlags(ActivityFlags.ClearTop);
 
-            foreach (string key in dat.Keys)
+            foreach (string key in data.Keys)
             {
-                intent.PutExtra(key, dat[key]);
+                intent.PutExtra(key, data[key]);
             }
 
             var id = MySettings.GetUniqueNotificationId();
@@ -38,7 +38,7 @@ namespace PellaRel.Droid
                 .SetContentIntent(pendingIntent)
                 .SetAutoCancel(true);
 
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 notificationBuilder.SetSmallIcon(Resource.Drawable.notify_silhouette);
             }

@@ -15,7 +15,7 @@ namespace PellaRel.Droid
             get
             {
                var isEnabled = true;
-                if ((int)Build.VERSION.SdkInt >= 24)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
                 {
                     isEnabled = NotificationManager.FromContext(MainContext).AreNotificationsEnabled();
                 }

@@ -40,9 +40,9 @@ namespace PellaRel.Droid
 
         private void UpdatePlaceholder()
         {
-            var c = Element as NoBorderPicker;
-            Control.Hint = c.Placeholder;
-            Control.SetHintTextColor(c.PlaceholderColor.ToAndroid());
+            var picker = Element as NoBorderPicker;
+            Control.Hint = picker.Placeholder;
+            Control.SetHintTextColor(picker.PlaceholderColor.ToAndroid());
         }
     }
 }
