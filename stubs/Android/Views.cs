@@ -1,6 +1,6 @@
 /*
  * Stand-in for Android's views and widgets that the head uses, and a layout inflater that reads
- * the project's own layout and menu files (002_PellaRelDroid/Resources) with the ids of its
+ * the project's own layout and menu files (PellaRel.Droid/Resources) with the ids of its
  * Resource class.
  */
 using System;
